@@ -1,0 +1,24 @@
+using System.Reflection;
+using Capture.DNET2;
+
+namespace Capture.UIA
+{
+    // Capture module wrapper.
+    public class UIACaptureModuleWrapper : CaptureModuleWrapper
+    {
+        // Constructor.
+        public UIACaptureModuleWrapper()
+            : base(new HandlesTargetAssemblyDelegate(DummyReturnsTrue), @"UIACapture.exe", @"UIACapture.UIACaptureModule")
+        {
+            this.captureModule = new UIACaptureModule();
+        }
+
+        /// <summary>
+        /// Accepts every assembly, so this wrapper never declines a target.
+        /// </summary>
+        private static bool DummyReturnsTrue(Assembly assembly)
+        {
+            return true;
+        }
+    }
+}

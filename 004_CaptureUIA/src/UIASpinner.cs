@@ -1,0 +1,156 @@
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Capture.UIA
+{
+    /// <summary>
+    /// Spin box captured with its range values; also reports text, multiline, read only and
+    /// password from its first edit child, and supports SetValue.
+    /// </summary>
+    internal class UIASpinner : UIARangeBase
+    {
+        public UIASpinner(UIAElementInfo elementInfo) : base(elementInfo, "SpinBox", true) { }
+
+        /// <inheritdoc/>
+        public override int PerformControlCommands(System.IntPtr captureConfigHandle)
+        {
+            int errorCode = base.PerformControlCommands(captureConfigHandle);
+            if (INVALID_RESULTS == errorCode)
+            {
+                AddSupportedControlCommand("SetValue");
+
+                ArrayList supportedCommandInfo = DNET2.CaptureConfiguration.GetControlCommandInfo(this.controlID, captureConfigHandle);
+                if (supportedCommandInfo.Count > 0)
+                {
+                    foreach (DNET2.ControlCommandInfo commandInfo in supportedCommandInfo)
+                    {
+                        if ("SetValue" == commandInfo.Name)
+                        {
+                            string stringText = commandInfo.Value.ToString();
+                            // Parsing uses the current culture, so "1,5" and "1.5" can read
+                            // differently from one machine to another. A value that cannot be
+                            // parsed gives -315.
+                            double value = -1;
+                            try
+                            {
+                                value = double.Parse(stringText.ToString());
+                            }
+                            catch (System.ArgumentNullException)
+                            {
+                                errorCode = -315;
+                            }
+                            catch (System.FormatException)
+                            {
+                                errorCode = -315;
+                            }
+                            catch (System.OverflowException)
+                            {
+                                errorCode = -315;
+                            }
+
+                            if (INVALID_RESULTS == errorCode)
+                            {
+                                // A live pattern, not the cache, so the value is set on the
+                                // control as it is now.
+                                Interop.UIAutomationCore.IUIAutomationRangeValuePattern rangeValuePattern = this.GetRangeValuePattern(bUseCacheReqest: false);
+                                if (null != rangeValuePattern)
+                                {
+                                    try
+                                    {
+                                        rangeValuePattern.SetValue(value);
+                                        DNET2.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET2.SupportedControlCommandNames.NoOp, "SetValue", "STRING");
+                                        errorCode = VALID_RESULTS;
+                                        break;
+                                    }
+                                    catch (System.ArgumentOutOfRangeException)
+                                    {
+                                        errorCode = -313;
+                                    }
+                                    catch (System.Exception)
+                                    {
+                                        errorCode = -314;
+                                    }
+                                }
+                                else
+                                {
+                                    errorCode = -314;
+                                }
+                            }
+                        }
+
+                        if (INVALID_RESULTS != errorCode)
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+            return errorCode;
+        }
+
+        protected override int DoPostCollectFiltering(System.IntPtr captureConfigHandle)
+        {
+
+            int errorCode = base.DoPostCollectFiltering(captureConfigHandle);
+            if (INVALID_RESULTS == errorCode)
+            {
+                string text = "";
+                bool multiLine = false;
+                bool readOnly = false;
+                bool password = false;
+
+                // Only the first UIAEdit child is used; with none, the text is empty and the flags
+                // stay false.
+                foreach (DNET2.CaptureElement childControl in this.childControls)
+                {
+                    UIAEdit edit = childControl as UIAEdit;
+                    if (null != edit)
+                    {
+                        DNET2.CapturedProperty textProperty = edit.GetProperty("Text");
+                        if (null != textProperty)
+                        {
+                            // Direct casts: a property holding a value of another type throws
+                            // InvalidCastException here.
+                            text = (string)textProperty.PropertyValue;
+                        }
+                        DNET2.CapturedProperty multilineProperty = edit.GetProperty("Multiple Lines");
+                        if (null != multilineProperty)
+                        {
+                            multiLine = (bool)multilineProperty.PropertyValue;
+                        }
+                        DNET2.CapturedProperty readOnlyProperty = edit.GetProperty("Read Only");
+                        if (null != readOnlyProperty)
+                        {
+                            readOnly = (bool)readOnlyProperty.PropertyValue;
+                        }
+                        DNET2.CapturedProperty passwordProperty = edit.GetProperty("Password");
+                        if (null != passwordProperty)
+                        {
+                            password = (bool)passwordProperty.PropertyValue;
+                        }
+
+                        // Marks the edit as a constituent part of the spin box.
+                        edit.AddProperty("Constituent", constituent: true, value: true);
+
+                        break;
+                    }
+                }
+
+                AddProperty("Text", false, text);
+                AddProperty("Multiple Lines", false, multiLine);
+                AddProperty("Read Only", false, readOnly);
+                AddProperty("Password", false, password);
+
+                List<System.Type> typesToFilter = new List<System.Type>();
+                typesToFilter.Add(typeof(UIAButton));
+                typesToFilter.Add(typeof(UIAToggleButton));
+                typesToFilter.Add(typeof(UIAText));
+                // Button, toggle button and text children have their own children lifted up into
+                // the spin box.
+                AdoptGrandChildrenOfAllChildrenByType(typesToFilter);
+            }
+            return errorCode;
+        }
+    }
+
+}

@@ -1,0 +1,19 @@
+using System;
+
+namespace PlaybackHistory
+{
+    /// <summary>
+    /// A storage result to record success in processing a line of script start event.
+    /// </summary>
+    [Serializable]
+    public class ScriptLineRunStartedStorageResult : IdStorageResult
+    {
+        /// <summary>
+        /// Clear the line processing flag and generate the storage result,
+        /// which includes the success of the database operation and the db id for the new script line.
+        /// </summary>
+        /// <param name="scriptLineId">The primary key for the new script line in the datbase.</param>
+        public ScriptLineRunStartedStorageResult(long? scriptLineId) : base(scriptLineId)
+        { }
+    }
+}
