@@ -1,0 +1,24 @@
+using System;
+
+namespace Example
+{
+    /// <summary>
+    /// Does the host's part for the libraries: Example licence|history|capture [arguments].
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string part = args.Length > 0 ? args[0] : "";
+            string[] rest = new string[Math.Max(0, args.Length - 1)];
+            Array.Copy(args, 1, rest, 0, rest.Length);
+            switch (part)
+            {
+                case "licence": return LicenceExample.Run(rest);
+                default:
+                    Console.WriteLine("usage: Example licence <host> <port>");
+                    return 1;
+            }
+        }
+    }
+}
