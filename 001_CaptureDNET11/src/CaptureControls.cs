@@ -2,8 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Drawing;
 
-using Capture.Interface;
-
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;
 

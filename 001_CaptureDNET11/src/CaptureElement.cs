@@ -450,7 +450,7 @@ namespace Capture.DNET11
 		/// <param name="clientRect">Value of the screen relative client rectangle.</param>
 		/// <param name="vscrollVisible">Value of the vertical scroll bar visible flag.</param>
 		/// <param name="hscrollVisible">Value of the horizontal scroll bar visible flag.</param>
-		public void AddBaseProperties(bool enabled, bool visible, bool focused, bool transient, Rectangle screenRect, Rectangle clientRect, bool vscrollVisible, bool hscrollVisible)
+		public void AddBaseProperties(bool enabled, bool visible, bool focused, bool transient, Rectangle screenRect, Rectangle clientRect, bool vscrollVisible = false, bool hscrollVisible = false)
 		{
 			// The commands property is created here without replacing an existing one. This keeps
 			// any commands already added through AddSupportedControlCommand.
@@ -698,9 +698,9 @@ namespace Capture.DNET11
 		/// Convenience method to get a captured property and add it to the list.
 		/// </summary>
 		/// <param name="propName">Name of the property.</param>
-		/// <param name="hidden">Hidden flag.</param>
-		/// <param name="val">Value of the property.</param>
-		public void AddProperty(System.String propName, bool hidden, System.Object val)
+		/// <param name="constituent">Hidden flag.</param>
+		/// <param name="value">Value of the property.</param>
+		public void AddProperty(System.String propName, bool constituent, System.Object value)
 		{
 			CapturedProperty captureProp = null;
 
@@ -713,7 +713,7 @@ namespace Capture.DNET11
 				propertyMap.Remove(lPropName);
 
 			// Create the new property.
-			captureProp = new CapturedProperty(propName,hidden,val);
+			captureProp = new CapturedProperty(propName,constituent,value);
 
 			// Map the name of the property to the property.
 

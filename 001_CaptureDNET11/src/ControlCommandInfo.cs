@@ -152,14 +152,17 @@ namespace Capture.DNET11
                             {
                                 using (System.IO.TextReader valueReader = new System.IO.StringReader(commandValueStr))
                                 {
-                                    System.Xml.XmlTextReader xmlReader = null;
+                                    System.Xml.XmlReader xmlReader = null;
                                     
                                     try
                                     {
-                                        xmlReader = new System.Xml.XmlTextReader(valueReader);
-                                        // No resolver, so external entities or DTD references in
-                                        // the value string are not fetched.
-                                        xmlReader.XmlResolver = null;
+                                        // The value holds several top-level elements, so it is
+                                        // read as a fragment. No resolver, so external entities or
+                                        // DTD references in the value string are not fetched.
+                                        System.Xml.XmlReaderSettings readerSettings = new System.Xml.XmlReaderSettings();
+                                        readerSettings.ConformanceLevel = System.Xml.ConformanceLevel.Fragment;
+                                        readerSettings.XmlResolver = null;
+                                        xmlReader = System.Xml.XmlReader.Create(valueReader, readerSettings);
 
                                         bool readType = false;
                                         bool readLength = false;

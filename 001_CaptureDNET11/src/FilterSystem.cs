@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-
-using SWA;
 using System.Runtime.InteropServices;
 
 namespace Capture.DNET11

@@ -10,7 +10,7 @@ namespace Capture.WPF3
     using System.Windows.Documents;
     using System.Windows.Interop;
     using System.Windows.Media;
-    using Capture.DNET2;
+    using Capture.DNET11;
     using Application = System.Windows.Application;
 
     /// <summary>

@@ -4,7 +4,7 @@ namespace Capture.WPF3 {
 	using System.Windows.Automation.Peers;
 	using System.Windows.Automation.Provider;
 	using System.Windows.Controls.Primitives;
-	using Capture.DNET2;
+	using Capture.DNET11;
 
 	/// <summary>
 	/// A WPF Button

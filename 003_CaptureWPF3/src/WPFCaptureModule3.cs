@@ -1,6 +1,6 @@
 using System;
 using System.Windows;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using System.Windows.Media;
-using Capture.DNET2;
+using Capture.DNET11;
 using Point = System.Drawing.Point;
 
 namespace Capture.WPF3
@@ -72,7 +72,7 @@ namespace Capture.WPF3
                     // the whole control rather than the arrow part.
                     if (comboBox.IsEditable)
                     {
-                        drop_downButtonRect = GetScreenRelativeRectangleAndPolygon(drop_downButton, elementInfo.WindowFrameworkElement, out drop_downButtonPolygon);
+                        drop_downButtonRect = GetScreenRelativeRectangleAndPolygon(drop_downButton, elementInfo.WindowFrameworkElement, ref drop_downButtonPolygon);
                     }
                     else
                     {
@@ -103,7 +103,7 @@ namespace Capture.WPF3
                     if (textBox != null)
                     {
                         editBoxFocused = textBox.IsFocused;
-                        editBoxRectangle = GetScreenRelativeRectangleAndPolygon(textBox, elementInfo.WindowFrameworkElement, out editBoxPolygon);
+                        editBoxRectangle = GetScreenRelativeRectangleAndPolygon(textBox, elementInfo.WindowFrameworkElement, ref editBoxPolygon);
                         selectionBeginPos = textBox.SelectionStart;
                         selectionEndPos = textBox.SelectionStart + textBox.SelectionLength;
                         editAcceptsReturn = textBox.AcceptsReturn;
@@ -150,7 +150,7 @@ namespace Capture.WPF3
                         IntPtr popupWindowHandle = GetVisibleListboxWindowHandle(comboBox);
                         if (popupWindowHandle != IntPtr.Zero)
                         {
-                            WPFPopup popupElement = Capture.DNET2.CapturedInfo.Instance.GetCaptureElementFromHWND(popupWindowHandle) as WPFPopup;
+                            WPFPopup popupElement = Capture.DNET11.CapturedInfo.Instance.GetCaptureElementFromHWND(popupWindowHandle) as WPFPopup;
                             if (popupElement != null)
                             {
                                 // This overwrites the ListBox properties above and moves the
@@ -274,7 +274,7 @@ namespace Capture.WPF3
                 if (rv == (int)CommandReturnTypes.Success)
                 {
                     //PART_Popup - should consume all container stuff
-                    RemoveAllDescendantsByName(new[] { "PART_Popup" }, includeAllElementTypes: false, minGenerationsRequired: 1);
+                    RemoveAllDescendantsByName(new[] { "PART_Popup" }, false, 1);
 
                     // These lift grandchildren from template wrappers so that the text box,
                     // toggle, labels and plain FrameworkElements appear directly under this
@@ -357,7 +357,7 @@ namespace Capture.WPF3
                 List<int> alreadyGeneratedIndexes = new List<int>();
 
                 WPFElement itemCntr = null;
-                rv = CaptureItemByIndex(index, null, alreadyGeneratedIndexes, out itemCntr);
+                rv = CaptureItemByIndex(index, null, alreadyGeneratedIndexes, ref itemCntr);
                 if(rv == (int)CommandReturnTypes.Success && itemCntr != null)
                 {
                     processedItems.Add(index, itemCntr);
@@ -406,7 +406,7 @@ namespace Capture.WPF3
                         if (!processedItems.ContainsKey(i))
                         {
                             WPFElement itemCntr = null;
-                            rv = CaptureItemByIndex(i, null, alreadyGeneratedIndexes, out itemCntr);
+                            rv = CaptureItemByIndex(i, null, alreadyGeneratedIndexes, ref itemCntr);
                             if (rv != (int)CommandReturnTypes.Success)
                             {
                                 break;

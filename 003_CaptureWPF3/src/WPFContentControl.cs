@@ -5,7 +5,7 @@ using System.Windows.Automation.Peers;
 using System.Windows.Automation;
 using System.Windows.Automation.Provider;
 using System.Reflection;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

@@ -6,7 +6,7 @@ using System.Linq;
 
 using System.Windows.Controls;
 
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.WPF3;
 
 namespace Capture.WPF3

@@ -2,7 +2,7 @@ namespace Capture.WPF3
 {
     using System.Collections.Generic;
     using System.Windows;
-    using Capture.DNET2;
+    using Capture.DNET11;
 
     /// <summary>
     /// The element info is a utility class used in the construction of WPFElements.  It aggregates all of the specialized workings of

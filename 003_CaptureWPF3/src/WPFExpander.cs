@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 
-using Capture.DNET2;
+using Capture.DNET11;
 using System.Collections.Generic;
 
 namespace Capture.WPF3

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Drawing;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

@@ -4,7 +4,7 @@ namespace Capture.WPF3 {
 	using System.Windows;
 	using System.Windows.Controls;
 	using System.Windows.Documents;
-	using Capture.DNET2;
+	using Capture.DNET11;
 
 	/// <summary>
 	/// A WPF Label
@@ -23,7 +23,7 @@ namespace Capture.WPF3 {
 		/// </summary>
 		/// <param name="captureConfigHandle">Capture configuration handle</param>
 		/// <returns>0 = ok; otherwise error</returns>
-		public override int CollectInformation(nint captureConfigHandle) {
+		public override int CollectInformation(IntPtr captureConfigHandle) {
 			// Delegate to the ancestor
 			int returnCode = base.CollectInformation(captureConfigHandle);
 			if (returnCode == 0) {
@@ -121,7 +121,7 @@ namespace Capture.WPF3 {
 			/// </summary>
 			/// <param name="captureConfigHandle">Capture configuration handle</param>
 			/// <returns>0 = ok; otherwise error</returns>
-			public override int CollectInformation(nint captureConfigHandle) {
+			public override int CollectInformation(IntPtr captureConfigHandle) {
 				// Delegate to the ancestor
 				int returnCode = base.CollectInformation(captureConfigHandle);
 				if (returnCode == 0) {

@@ -5,7 +5,7 @@ namespace Capture.WPF3
     using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Controls;
-    using Capture.DNET2;
+    using Capture.DNET11;
 
     /// <summary>
     /// Class which represents a list view in the WPF auto test framework.

@@ -2,7 +2,7 @@ namespace Capture.WPF3
 {
     using System;
     using System.Windows.Controls;
-    using Capture.DNET2;
+    using Capture.DNET11;
 
     /// <summary>
     /// Class which represents a header item in the WPF auto test framework.

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
-using Capture.DNET2;
+using Capture.DNET11;
 using Point = System.Drawing.Point;
 
 namespace Capture.WPF3
@@ -336,7 +336,7 @@ namespace Capture.WPF3
                 // bounds of the first child. LabelRectangle keeps the first child's bounds.
                 if (snapshotElement is ContentPresenter)
                 {
-                    screenRect = GetScreenRelativeRectangleAndPolygon(snapshotElement as FrameworkElement, this.ElementInfo.WindowFrameworkElement, out screenRelativePoly);
+                    screenRect = GetScreenRelativeRectangleAndPolygon(snapshotElement as FrameworkElement, this.ElementInfo.WindowFrameworkElement, ref screenRelativePoly);
                 }
 
                 childControls.AddRange(ChildElements);

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Controls;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

@@ -4,7 +4,7 @@ namespace Capture.WPF3 {
 	using System.Windows;
 	using System.Windows.Controls;
 	using System.Windows.Interop;
-	using Capture.DNET2;
+	using Capture.DNET11;
 
 	/// <summary>
 	/// A WPF Menu and its child items

@@ -1,4 +1,4 @@
-using Capture.DNET2;
+using Capture.DNET11;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

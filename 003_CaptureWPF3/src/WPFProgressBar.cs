@@ -1,6 +1,6 @@
 namespace Capture.WPF3 {
 	using System.Windows.Controls;
-	using Capture.DNET2;
+	using Capture.DNET11;
 
 	/// <summary>
 	/// A WPF ProgressBar control

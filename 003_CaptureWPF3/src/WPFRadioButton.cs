@@ -2,7 +2,7 @@ namespace Capture.WPF3 {
 	using System;
 	using System.Collections;
 	using System.Windows.Controls;
-	using Capture.DNET2;
+	using Capture.DNET11;
 
 	/// <summary>
 	///A WPF RadioButton instance

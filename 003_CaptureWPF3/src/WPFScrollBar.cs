@@ -1,4 +1,4 @@
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.WPF3;
 
 namespace Capture.WPF3

@@ -3,7 +3,7 @@ namespace Capture.WPF3
     using System;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
-    using Capture.DNET2;
+    using Capture.DNET11;
 
     /// <summary>
     /// Represents StatusBarItem in the WPF auto test framework.

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

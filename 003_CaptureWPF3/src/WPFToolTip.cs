@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

@@ -1,6 +1,6 @@
 using System;
 
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.WPF3;
 using System.Windows;
 using System.Windows.Controls;
@@ -190,7 +190,7 @@ namespace Capture.WPF3
                 // the tree, so that the child list becomes flat and the path searches can scan
                 // every item.
                 List<CaptureElement> removedTreeViewItems = new List<CaptureElement>(
-                    this.RemoveAllDescendantsByType(typeof(WPFTreeViewItem)));
+                    this.RemoveAllDescendantsByType(typeof(WPFTreeViewItem), false, -1));
 
                 foreach (CaptureElement captureElement in removedTreeViewItems)
                 {

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3
 {

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Controls.Primitives;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.WPF3 
 {
@@ -194,7 +194,7 @@ namespace Capture.WPF3
                             // The system menu must run its commands and collect information
                             // successfully before it is added as a child. A failure there becomes
                             // this window's error code.
-                            systemMenu = new CaptureWinAPIMenu(whi, CaptureWinAPIMenu.MenuType.SYSTEM_MENU);
+                            systemMenu = new CaptureWinAPIMenu(whi, CaptureWinAPIMenu.MenuType.SYSTEM);
                             captureErrorCode = systemMenu.PerformControlCommands(captureConfigHandle);
                             if(captureErrorCode == CaptureEvents.NO_ERROR)
                             {

@@ -3,8 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 
 namespace Capture.UIA
@@ -297,8 +298,8 @@ namespace Capture.UIA
         ///   interesting for their implementation.
         /// </param>
         /// <param name="desiredState">The state to seek out for this control command invocation.
-        ///   The type is <see cref="Capture.Interop.UIAutomationCore.ToggleState.ToggleState_On"/>
-        ///   for the "Set" command and <see cref="Capture.Interop.UIAutomationCore.ToggleState.ToggleState_Off"/>
+        ///   The type is <see cref="Interop.UIAutomationClient.ToggleState.ToggleState_On"/>
+        ///   for the "Set" command and <see cref="Interop.UIAutomationClient.ToggleState.ToggleState_Off"/>
         ///   for the "Clear" command.</param>
         /// <returns>An error code if the toggle could not be performed; 
         ///   <see cref="IgnoreAllAfter"/> means that processing control commands

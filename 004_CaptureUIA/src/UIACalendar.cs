@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop;
+using UIAutomationCore = Interop.UIAutomationClient;
 
 namespace Capture.UIA
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {

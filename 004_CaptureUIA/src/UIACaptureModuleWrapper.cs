@@ -1,5 +1,5 @@
 using System.Reflection;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {
@@ -8,7 +8,7 @@ namespace Capture.UIA
     {
         // Constructor.
         public UIACaptureModuleWrapper()
-            : base(new HandlesTargetAssemblyDelegate(DummyReturnsTrue), @"UIACapture.exe", @"UIACapture.UIACaptureModule")
+            : base(new HandlesTargetAssemblyDelegate(DummyReturnsTrue), @"UIACapture.exe", @"Capture.UIA.UIACaptureModule")
         {
             this.captureModule = new UIACaptureModule();
         }

@@ -6,7 +6,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {
@@ -50,7 +50,7 @@ namespace Capture.UIA
             ///   If this is a UIA type of global object that is being shared this will be a raw
             ///   COM object for a class inside the <see cref="Capture.UIA"/> namespace. If
             ///   this is a D3D type then it will be a raw COM object for a class inside the
-            ///   <see cref="Capture.DNET2"/> namespace.</param>
+            ///   <see cref="Capture.DNET11"/> namespace.</param>
             /// <param name="dllPath">The full path to the current directory where all the needed
             ///   dlls would be located in order to fulfill a capture. This is where to these files
             ///   to be located as it is read from the IPC stream.</param>

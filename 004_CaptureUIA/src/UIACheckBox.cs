@@ -1,4 +1,5 @@
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 
 namespace Capture.UIA

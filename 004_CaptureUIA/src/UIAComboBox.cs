@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 namespace Capture.UIA
 {

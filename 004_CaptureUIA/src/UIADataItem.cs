@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {

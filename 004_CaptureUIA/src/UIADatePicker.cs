@@ -2,8 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 namespace Capture.UIA
 {
@@ -148,7 +149,7 @@ namespace Capture.UIA
                 List<UIAElement> labelTexts = new List<UIAElement>(AdoptGrandChildrenOfAllChildrenByArchetype(new string[] { @"Label" }));
 
                 bool focusWasOnChildCalendar = false;
-                foreach (var child in childControls)
+                foreach (CaptureElement child in childControls)
                 {
                     if (child.GetArchetype() == @"Calendar")
                     {

@@ -4,8 +4,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Text;
 
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 namespace Capture.UIA
 {
@@ -23,6 +24,16 @@ namespace Capture.UIA
         /// Delegate to determine if an action should be applied
         /// </summary>
         protected delegate bool ShouldApplyFn(UIAElement uiaElement, ref bool continueChildDescent);
+
+        /// <summary>
+        /// Result of a capture method that finished without a final result: processing goes on.
+        /// </summary>
+        protected const int INVALID_RESULTS = 0;
+
+        /// <summary>
+        /// Result of a control command that changed the control and was rewritten to NoOp.
+        /// </summary>
+        protected const int VALID_RESULTS = DNET11.ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
 
         /// <summary>
         /// The encapsulated ElementInfo member
@@ -778,6 +789,14 @@ namespace Capture.UIA
         #endregion CaptureElement overrides
 
         /// <summary>
+        /// Sweeps child tree and captures children grandchildren that have any of the given automation Ids
+        /// </summary>
+        protected IEnumerable<UIAElement> AdoptGrandChildrenOfAllChildrenByAutomationId(params string[] automationIds)
+        {
+            return AdoptGrandChildrenOfAllChildrenByAutomationId((IEnumerable<string>)automationIds);
+        }
+
+        /// <summary>
         /// Sweeps child tree and captures children grandchildren that have specific automation Ids
         /// </summary>
         /// <param name="automationIds">Sets of automationIds to look for</param>
@@ -806,6 +825,14 @@ namespace Capture.UIA
         }
 
         /// <summary>
+        /// Sweeps child tree and captures children grandchildren that have any of the given types
+        /// </summary>
+        protected IEnumerable<UIAElement> AdoptGrandChildrenOfAllChildrenByType(params Type[] childTypes)
+        {
+            return AdoptGrandChildrenOfAllChildrenByType((IEnumerable<Type>)childTypes);
+        }
+
+        /// <summary>
         /// Sweeps child tree and captures children grandchildren that have specific types
         /// </summary>
         /// <param name="childTypes">Sets of types to look for</param>
@@ -829,6 +856,14 @@ namespace Capture.UIA
             IEnumerable<UIAElement> uiaElements = ApplyToAllDescendantsByCriteria(AdoptChildOfUIAElement, shouldApplyFn, 1);
 
             return uiaElements;
+        }
+
+        /// <summary>
+        /// Sweeps child tree and captures children grandchildren that have any of the given archetypes
+        /// </summary>
+        protected IEnumerable<UIAElement> AdoptGrandChildrenOfAllChildrenByArchetype(params string[] archetypes)
+        {
+            return AdoptGrandChildrenOfAllChildrenByArchetype((IEnumerable<String>)archetypes);
         }
 
         /// <summary>

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
-using Capture.Interop.WindowsAndMessaging;
+using Interop.UIAutomationClient;
 
 namespace Capture.UIA
 {
@@ -190,7 +190,7 @@ namespace Capture.UIA
         /// <summary>
         /// represents window information for the window handle the element was collected from
         /// </summary>
-        public readonly DNET2.WindowHandleInfo WindowHandleInfo;
+        public readonly DNET11.WindowHandleInfo WindowHandleInfo;
 
         /// <summary>
         /// UIA original implementation class name path by index; class name / index pair - in order descending from root to this element; may be string.Empty if indeterminate
@@ -216,17 +216,17 @@ namespace Capture.UIA
         /// <summary>
         /// automation element
         /// </summary>
-        public readonly Interop.UIAutomationCore.IUIAutomationElement AutomationElement;
+        public readonly global::Interop.UIAutomationClient.IUIAutomationElement AutomationElement;
 
         /// <summary>
         /// indicies for child class names
         /// </summary>
-        private Dictionary<Interop.UIAutomationCore.IUIAutomationElement, int> childrenIndices = new Dictionary<Interop.UIAutomationCore.IUIAutomationElement, int>();
+        private Dictionary<global::Interop.UIAutomationClient.IUIAutomationElement, int> childrenIndices = new Dictionary<global::Interop.UIAutomationClient.IUIAutomationElement, int>();
 
         /// <summary>
         /// automation children
         /// </summary>
-        private Interop.UIAutomationCore.IUIAutomationElementArray automationElementChildren;
+        private global::Interop.UIAutomationClient.IUIAutomationElementArray automationElementChildren;
 
         /// <summary>
         /// Copies the given values and reads element properties from the UI Automation cache, so
@@ -234,11 +234,11 @@ namespace Capture.UIA
         /// elements and their class indices are gathered only when ShouldCaptureChildren allows it.
         /// </summary>
         public UIAElementInfo(
-            Interop.UIAutomationCore.IUIAutomationElement automationElement,
+            global::Interop.UIAutomationClient.IUIAutomationElement automationElement,
             String uiaName,
             String uiaClassName,
             String automationId,
-            DNET2.WindowHandleInfo windowHandleInfo,
+            DNET11.WindowHandleInfo windowHandleInfo,
             String uiaClassPathByIndex,
             String uiaClassPathByAutomationId,
             String rootUIAElementControlId,
@@ -299,7 +299,7 @@ namespace Capture.UIA
                 {
                     for (int i = 0; i < automationElementChildren.Length; ++i)
                     {
-                        Interop.UIAutomationCore.IUIAutomationElement automationElementChild = automationElementChildren.GetElement(i);
+                        global::Interop.UIAutomationClient.IUIAutomationElement automationElementChild = automationElementChildren.GetElement(i);
                         string className = automationElementChild.CachedClassName;
                         int classCount = UpdateClassCounts(classCounts, className);
                         // Each child is stored with its 1-based position among siblings of the
@@ -314,14 +314,14 @@ namespace Capture.UIA
         /// <summary>
         /// automation children
         /// </summary>
-        public Interop.UIAutomationCore.IUIAutomationElementArray AutomationElementChildren { get { return automationElementChildren; } }
+        public global::Interop.UIAutomationClient.IUIAutomationElementArray AutomationElementChildren { get { return automationElementChildren; } }
 
         /// <summary>
         /// Gets the index amongst other children with same class name
         /// </summary>
         /// <param name="childAutomationElement"></param>
         /// <returns>integer greater or equal to 1</returns>
-        public int GetChildClassNameIndex(Interop.UIAutomationCore.IUIAutomationElement childAutomationElement)
+        public int GetChildClassNameIndex(global::Interop.UIAutomationClient.IUIAutomationElement childAutomationElement)
         {
             int index = 1;
             if (this.childrenIndices.ContainsKey(childAutomationElement))
@@ -354,7 +354,7 @@ namespace Capture.UIA
         /// </summary>
         /// <param name="automationElement">automation element</param>
         /// <returns>runtime id; empty array if could not collect</returns>
-        public static int[] TryGetRuntimeId(Interop.UIAutomationCore.IUIAutomationElement automationElement)
+        public static int[] TryGetRuntimeId(global::Interop.UIAutomationClient.IUIAutomationElement automationElement)
         {
             int[] returnValue = null;
             try

@@ -1,5 +1,6 @@
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

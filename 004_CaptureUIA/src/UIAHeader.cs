@@ -1,5 +1,5 @@
 using System;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {

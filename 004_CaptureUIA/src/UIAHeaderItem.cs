@@ -1,7 +1,8 @@
 using System;
 
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 
 namespace Capture.UIA

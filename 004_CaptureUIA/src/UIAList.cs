@@ -40,7 +40,7 @@ namespace Capture.UIA
                 bool multipleSelections = false;
                 // Reads from the cached pattern; with no selection pattern, "Multiple Selections"
                 // is recorded as false.
-                Interop.UIAutomationCore.IUIAutomationSelectionPattern selectionPattern = GetSelectionPattern(true);
+                global::Interop.UIAutomationClient.IUIAutomationSelectionPattern selectionPattern = GetSelectionPattern(true);
                 if (selectionPattern != null)
                 {
                     multipleSelections = selectionPattern.CachedCanSelectMultiple != 0;
@@ -68,8 +68,8 @@ namespace Capture.UIA
 
                 // Commands are handled in the order the configuration returns them; the loop stops
                 // at the first command that gives a result other than INVALID_RESULTS.
-                ArrayList supportedCommandInfo = DNET2.CaptureConfiguration.GetControlCommandInfo(this.controlID, captureConfigHandle);
-                foreach (DNET2.ControlCommandInfo commandInfo in supportedCommandInfo)
+                ArrayList supportedCommandInfo = DNET11.CaptureConfiguration.GetControlCommandInfo(this.controlID, captureConfigHandle);
+                foreach (DNET11.ControlCommandInfo commandInfo in supportedCommandInfo)
                 {
                     if ("Text" == commandInfo.Name)
                     {
@@ -116,7 +116,7 @@ namespace Capture.UIA
                             // loop.
                             if (INVALID_RESULTS == errorCode)
                             {
-                                DNET2.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET2.SupportedControlCommandNames.NoOp, "ScrollIntoView", "Text");
+                                DNET11.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET11.SupportedControlCommandNames.NoOp, "ScrollIntoView", "Text");
                                 errorCode = VALID_RESULTS;
                             }
                         }
@@ -144,7 +144,7 @@ namespace Capture.UIA
                 int index = 0;
                 // Only UIAListItem children are counted and indexed; other child types leave the
                 // numbering unchanged.
-                foreach (DNET2.CaptureElement listItemChildElement in childControls)
+                foreach (DNET11.CaptureElement listItemChildElement in childControls)
                 {
                     UIAListItem listItem = listItemChildElement as UIAListItem;
                     if (null != listItem)
@@ -188,11 +188,11 @@ namespace Capture.UIA
 
                 if (doPerformSelectAfterPostFilterStep)
                 {
-                    ArrayList supportedCommandInfo = DNET2.CaptureConfiguration.GetControlCommandInfo(this.controlID, captureConfigHandle);
-                    DNET2.ControlCommandInfo commandInfo = null;
+                    ArrayList supportedCommandInfo = DNET11.CaptureConfiguration.GetControlCommandInfo(this.controlID, captureConfigHandle);
+                    DNET11.ControlCommandInfo commandInfo = null;
 
                     // Only the first "Select" command is used.
-                    foreach (DNET2.ControlCommandInfo thisExecutableCommand in supportedCommandInfo)
+                    foreach (DNET11.ControlCommandInfo thisExecutableCommand in supportedCommandInfo)
                     {
                         if ("Select" == thisExecutableCommand.Name)
                         {
@@ -216,14 +216,14 @@ namespace Capture.UIA
         /// is no selection pattern or a UI Automation call fails. The sets passed in are emptied as
         /// items match.
         /// </summary>
-        private int PerformSelectControlCommand(IntPtr captureConfigHandle, DNET2.ControlCommandInfo commandInfo, HashSet<int> indicesToSelect, HashSet<string> textsToSelect)
+        private int PerformSelectControlCommand(IntPtr captureConfigHandle, DNET11.ControlCommandInfo commandInfo, HashSet<int> indicesToSelect, HashSet<string> textsToSelect)
         {
             int returnValue = 0;
             try
             {
                 // Live values, not cached ones, because the selection may have changed since
                 // capture.
-                var selectionPattern = this.GetSelectionPattern(bUseCacheReqest: false);
+                var selectionPattern = this.GetSelectionPattern(false);
                 if (null != selectionPattern)
                 {
                     if (selectionPattern.CurrentCanSelectMultiple != 0)
@@ -265,27 +265,27 @@ namespace Capture.UIA
                             }
                         }
                     }
-                    List<Interop.UIAutomationCore.IUIAutomationElement> itemsToSelect = new List<Interop.UIAutomationCore.IUIAutomationElement>();
+                    List<global::Interop.UIAutomationClient.IUIAutomationElement> itemsToSelect = new List<global::Interop.UIAutomationClient.IUIAutomationElement>();
                     // With both sets empty, nothing is selected, yet the command is still reported
                     // as done.
                     if (textsToSelect.Count > 0 || indicesToSelect.Count > 0)
                     {
                         // gather elements to select
                         // performs linear search against all strings and indices
-                        foreach (DNET2.CaptureElement childControl in this.childControls)
+                        foreach (DNET11.CaptureElement childControl in this.childControls)
                         {
                             UIAListItem listItem = childControl as UIAListItem;
                             if(null != listItem)
                             {
                                 string thisListItemText = string.Empty;
-                                DNET2.CapturedProperty textProperty = listItem.GetProperty("Text");
+                                DNET11.CapturedProperty textProperty = listItem.GetProperty("Text");
                                 if (null != textProperty)
                                 {
                                     thisListItemText = textProperty.PropertyValue.ToString();
                                 }
 
                                 int thisListItemIndex = -1;
-                                DNET2.CapturedProperty indexProperty = childControl.GetProperty("Index");
+                                DNET11.CapturedProperty indexProperty = childControl.GetProperty("Index");
                                 if (null != indexProperty)
                                 {
                                     // If the Index property cannot be parsed, thisListItemIndex
@@ -354,7 +354,7 @@ namespace Capture.UIA
                         if (returnValue == 0)
                         {
                             // Marked NoOp so the select is not carried out again.
-                            DNET2.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET2.SupportedControlCommandNames.NoOp, "Select", "STRING");
+                            DNET11.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET11.SupportedControlCommandNames.NoOp, "Select", "STRING");
                             returnValue = VALID_RESULTS;
                         }
                     }
@@ -398,7 +398,7 @@ namespace Capture.UIA
 
                 // find element to scroll into view
                 int currentListItem = 0;
-                Interop.UIAutomationCore.IUIAutomationElement elementToScrollIntoView = null;
+                global::Interop.UIAutomationClient.IUIAutomationElement elementToScrollIntoView = null;
 
                 // Children exist only if ShouldCaptureChildren allowed them while UIAElementInfo
                 // was built; without them, no item is found.
@@ -406,8 +406,8 @@ namespace Capture.UIA
                 {
                     for (int childIndex = 0; childIndex < ElementInfo.AutomationElementChildren.Length; ++childIndex)
                     {
-                        Interop.UIAutomationCore.IUIAutomationElement child = ElementInfo.AutomationElementChildren.GetElement(childIndex);
-                        if (null != child && child.CachedControlType == Interop.UIAutomationType.UIA_ListItemControlTypeId)
+                        global::Interop.UIAutomationClient.IUIAutomationElement child = ElementInfo.AutomationElementChildren.GetElement(childIndex);
+                        if (null != child && child.CachedControlType == global::Interop.UIAutomationClient.UIA_ControlTypeIds.UIA_ListItemControlTypeId)
                         {
                             if (indexToScrollIntoView.HasValue && indexToScrollIntoView.Value == currentListItem)
                             {
@@ -427,7 +427,7 @@ namespace Capture.UIA
 
                 if (null != elementToScrollIntoView)
                 {
-                    Interop.UIAutomationCore.IUIAutomationScrollItemPattern scrollItemPattern = UIAElement.GetScrollItemPattern(elementToScrollIntoView, false);
+                    global::Interop.UIAutomationClient.IUIAutomationScrollItemPattern scrollItemPattern = UIAElement.GetScrollItemPattern(elementToScrollIntoView, false);
                     if (null != scrollItemPattern)
                     {
                         scrollItemPattern.ScrollIntoView();

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {

@@ -1,5 +1,6 @@
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 using System;
 
 namespace Capture.UIA

@@ -40,7 +40,7 @@ namespace Capture.UIA
         {
             this.collectValueProperties = collectValueProperties;
             // Needs a cached element that has the RangeValue properties requested.
-            Interop.UIAutomationCore.IUIAutomationRangeValuePattern rangeValuePattern = this.GetRangeValuePattern(true);
+            global::Interop.UIAutomationClient.IUIAutomationRangeValuePattern rangeValuePattern = this.GetRangeValuePattern(true);
             if (null != rangeValuePattern)
             {
                 currentValue = rangeValuePattern.CachedValue;

@@ -1,6 +1,7 @@
 using System;
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 namespace Capture.UIA
 {

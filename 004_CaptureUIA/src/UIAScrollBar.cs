@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
-using Capture.DNET2;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {

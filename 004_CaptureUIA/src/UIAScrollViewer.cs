@@ -1,6 +1,7 @@
 using System;
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 namespace Capture.UIA
 {
@@ -33,7 +34,7 @@ namespace Capture.UIA
                 // pane's own parent.
                 if (this.ScreenRelativeRectangle.IsEmpty)
                 {
-                    foreach (var child in childControls)
+                    foreach (CaptureElement child in childControls)
                     {
                         child.RemoveProperty("Clipping Parent");
                         child.AddProperty("Clipping Parent", true, this.ElementInfo.ParentUIAElementControlId);

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.Text;
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
-using Capture.Interop.User32;
+using Interop.UIAutomationClient;
 
 namespace Capture.UIA
 {

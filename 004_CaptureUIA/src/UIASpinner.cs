@@ -19,10 +19,10 @@ namespace Capture.UIA
             {
                 AddSupportedControlCommand("SetValue");
 
-                ArrayList supportedCommandInfo = DNET2.CaptureConfiguration.GetControlCommandInfo(this.controlID, captureConfigHandle);
+                ArrayList supportedCommandInfo = DNET11.CaptureConfiguration.GetControlCommandInfo(this.controlID, captureConfigHandle);
                 if (supportedCommandInfo.Count > 0)
                 {
-                    foreach (DNET2.ControlCommandInfo commandInfo in supportedCommandInfo)
+                    foreach (DNET11.ControlCommandInfo commandInfo in supportedCommandInfo)
                     {
                         if ("SetValue" == commandInfo.Name)
                         {
@@ -52,13 +52,13 @@ namespace Capture.UIA
                             {
                                 // A live pattern, not the cache, so the value is set on the
                                 // control as it is now.
-                                Interop.UIAutomationCore.IUIAutomationRangeValuePattern rangeValuePattern = this.GetRangeValuePattern(bUseCacheReqest: false);
+                                global::Interop.UIAutomationClient.IUIAutomationRangeValuePattern rangeValuePattern = this.GetRangeValuePattern(false);
                                 if (null != rangeValuePattern)
                                 {
                                     try
                                     {
                                         rangeValuePattern.SetValue(value);
-                                        DNET2.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET2.SupportedControlCommandNames.NoOp, "SetValue", "STRING");
+                                        DNET11.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET11.SupportedControlCommandNames.NoOp, "SetValue", "STRING");
                                         errorCode = VALID_RESULTS;
                                         break;
                                     }
@@ -101,29 +101,29 @@ namespace Capture.UIA
 
                 // Only the first UIAEdit child is used; with none, the text is empty and the flags
                 // stay false.
-                foreach (DNET2.CaptureElement childControl in this.childControls)
+                foreach (DNET11.CaptureElement childControl in this.childControls)
                 {
                     UIAEdit edit = childControl as UIAEdit;
                     if (null != edit)
                     {
-                        DNET2.CapturedProperty textProperty = edit.GetProperty("Text");
+                        DNET11.CapturedProperty textProperty = edit.GetProperty("Text");
                         if (null != textProperty)
                         {
                             // Direct casts: a property holding a value of another type throws
                             // InvalidCastException here.
                             text = (string)textProperty.PropertyValue;
                         }
-                        DNET2.CapturedProperty multilineProperty = edit.GetProperty("Multiple Lines");
+                        DNET11.CapturedProperty multilineProperty = edit.GetProperty("Multiple Lines");
                         if (null != multilineProperty)
                         {
                             multiLine = (bool)multilineProperty.PropertyValue;
                         }
-                        DNET2.CapturedProperty readOnlyProperty = edit.GetProperty("Read Only");
+                        DNET11.CapturedProperty readOnlyProperty = edit.GetProperty("Read Only");
                         if (null != readOnlyProperty)
                         {
                             readOnly = (bool)readOnlyProperty.PropertyValue;
                         }
-                        DNET2.CapturedProperty passwordProperty = edit.GetProperty("Password");
+                        DNET11.CapturedProperty passwordProperty = edit.GetProperty("Password");
                         if (null != passwordProperty)
                         {
                             password = (bool)passwordProperty.PropertyValue;

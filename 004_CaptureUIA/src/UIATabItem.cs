@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using Capture.Interop;
-using Capture.DNET2;
+using UIAutomationCore = Interop.UIAutomationClient;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
+using Interop.UIAutomationClient;
 
 
 namespace Capture.UIA

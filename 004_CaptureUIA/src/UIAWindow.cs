@@ -2,7 +2,8 @@ using System;
 using System.Drawing;
 
 using Capture.Interop;
-using Capture.DNET2;
+using UIAutomationCore = Interop.UIAutomationClient;
+using Capture.DNET11;
 
 namespace Capture.UIA
 {

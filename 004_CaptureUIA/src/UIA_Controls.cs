@@ -8,15 +8,13 @@ using System.Collections.Generic;
 using System.Drawing;
 
 using Capture;
-using Capture.DNET2;
+using Capture.DNET11;
 using Capture.Interop.UIAutomationCore;
-using Capture.Win32;
-using Capture.Support;
-using Capture.UIA.Support.Text;
+using Interop.UIAutomationClient;
 
-using ProviderOptions = Capture.Interop.UIAutomationCore.ProviderOptions;
-using StructureChangeType = Capture.Interop.UIAutomationCore.StructureChangeType;
-using tagPOINT = Capture.Interop.UIAutomationCore.tagPOINT;
+using ProviderOptions = Interop.UIAutomationClient.ProviderOptions;
+using StructureChangeType = Interop.UIAutomationClient.StructureChangeType;
+using tagPOINT = Interop.UIAutomationClient.tagPOINT;
 
 #endregion Using Directives
 
@@ -769,7 +767,7 @@ namespace Capture.UIA
         /// Matches only IRequestableGridItem elements, and descends only below matched ones, so
         /// items under a non-requestable element are not tagged.
         /// </summary>
-        private static bool IsRequestableGridItemForTopLevelGridObscureTest(UIAElement uiaElement, out bool continueChildDescent)
+        private static bool IsRequestableGridItemForTopLevelGridObscureTest(UIAElement uiaElement, ref bool continueChildDescent)
         {
             bool applyFn = false;
             continueChildDescent = false;

@@ -6,7 +6,6 @@ using System.Runtime;
 using System.Runtime.InteropServices;
 using Capture;
 using Capture.DNET11;
-using HTTPCapture;
 
 namespace Capture.WinForms11 
 {

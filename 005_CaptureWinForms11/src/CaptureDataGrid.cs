@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Capture;
 using Capture.DNET11;
-using HTTPCapture;
 using System.Data;
 
 namespace Capture.WinForms11

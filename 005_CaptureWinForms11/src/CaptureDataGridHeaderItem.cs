@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Data;
 using Capture;
 using Capture.DNET11;
-using HTTPCapture;
 
 namespace Capture.WinForms11
 {

@@ -115,7 +115,7 @@ namespace Capture.WinForms11
 
                 if (nError == (int)CaptureResult.CAPTURE_NO_ERROR && NativeUtils.HasNativeMenuBar(handleInfo.WindowHandle))
                 {
-                    this.menuBar = new CaptureWinAPIMenu(handleInfo, CaptureWinAPIMenu.MenuType.Menu);
+                    this.menuBar = new CaptureWinAPIMenu(handleInfo, CaptureWinAPIMenu.MenuType.MENUBAR);
 
                     // Allow menu command processing before we collect, since menu instantiations depend on it.
                     nError = this.menuBar.PerformControlCommands(captureConfigHandle);
@@ -135,7 +135,7 @@ namespace Capture.WinForms11
                 // and returned.
                 if (nError == (int)CaptureResult.CAPTURE_NO_ERROR && NativeUtils.HasNativeSystemMenu(handleInfo.WindowHandle))
                 {
-                    this.systemMenu = new CaptureWinAPIMenu(handleInfo, CaptureWinAPIMenu.MenuType.SystemMenu);
+                    this.systemMenu = new CaptureWinAPIMenu(handleInfo, CaptureWinAPIMenu.MenuType.SYSTEM);
 
                     // Allow menu command processing before we collect, since menu instantiations depend on it.
                     nError = this.systemMenu.PerformControlCommands(captureConfigHandle);

@@ -235,9 +235,9 @@ namespace PlaybackHistory
             LinkedList<ScriptLineRunDetails> result = null;
             lock (cacheLock)
             {
-                // The indexer throws KeyNotFoundException if the session was never added or was
-                // already removed.
-                result = cache[sessionId];
+                // A session never added, or already removed, has nothing to hand back.
+                if (!cache.TryGetValue(sessionId, out result))
+                    return null;
                 cache.Remove(sessionId);
             }
 

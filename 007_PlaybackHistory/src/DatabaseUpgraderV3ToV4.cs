@@ -20,7 +20,7 @@ namespace PlaybackHistory
         {
             // SQLite cannot add ON DELETE CASCADE to an existing foreign key, so each table is
             // renamed, recreated with the new constraint, refilled and the copy dropped.
-            if (db.serverType == PlaybackHistoryDatabase.LocalDatabaseType.SQLITE)
+            if (db.serverType == PlaybackHistoryDatabase.DatabaseServerType.SQLITE)
             {
                 ///// Rebuild SQLite tables with "ON DELETE CASCADE" to make deleting things easier /////
 

@@ -45,8 +45,8 @@ namespace PlaybackHistory
 
         // see super
         public IdProvidingPlaybackEventCreator(PlaybackHistoryEntry idTarget,
-			                                   PlaybackEventCreator.PlaybackEventFunction playbackEventFunction,
-			                                   PlaybackEventCreator.PlaybackEventDescriptionFunction playbackEventDescriptionFunction,
+			                                   PlaybackEventFunction playbackEventFunction,
+			                                   PlaybackEventDescriptionFunction playbackEventDescriptionFunction,
 			                                   PlaybackHistoryEntry[] associatedEntries, bool requiresSequenceNumber) :
             base(playbackEventFunction, playbackEventDescriptionFunction, associatedEntries, requiresSequenceNumber)
 		{

@@ -476,7 +476,7 @@ namespace PlaybackHistory {
                 maxSequenceNumber = Math.Max(maxSequenceNumber, maxSeq);
             }
             string commandTextFormat = @"SELECT pbsession.END_TIME SESSION_END, pbsession.RUN_STATE SESSION_STATE,
-                                                scriptRun.START_TIME SCRIPT_START, scriptRun.SCRIPT_RUN_ID, scriptRun.RUN_NUMBER, scriptRun.SEQUENCE_NUMBER SCRIPT_SEQUENCE,
+                                                scriptRun.START_TIME SCRIPT_START, scriptRun.SCRIPT_RUN_ID, scriptRun.SCRIPT_ID, scriptRun.RUN_NUMBER, scriptRun.SEQUENCE_NUMBER SCRIPT_SEQUENCE,
                                                 script.SCRIPT_NAME,
                                                 frame.STACK_FRAME_ID, frame.DECLARING_SCRIPT_ID, frame.CALLING_SCRIPT_LINE_RUN_ID, frame.STACK_FRAME_NAME, frame.SEQUENCE_NUMBER STACK_FRAME_SEQUENCE
                                             FROM QAW_PLAYBACK_SESSION pbsession
@@ -519,7 +519,7 @@ namespace PlaybackHistory {
                             if (sessionUpdate.NextSequenceNumber < scriptRunSequence) {
                                 sessionUpdate.NextSequenceNumber = scriptRunSequence;
                             }
-                            ScriptRunDetails scriptContext = new ScriptRunDetails(scriptContextId, scriptRunSequence, scriptName, runNumber);
+                            ScriptRunDetails scriptContext = new ScriptRunDetails(GetInt64Result(reader, "SCRIPT_ID"), scriptRunSequence, scriptName, runNumber);
                             scriptContextDictionary[scriptContextId] = scriptContext;
                             sessionUpdate.AddContextSwitch(scriptContext);
                         }
@@ -1969,7 +1969,7 @@ namespace PlaybackHistory {
 
             lock (nextScriptLineRunMessageIdLock) {
                 if (hasMessageRunStateTable) {
-                    nextScriptLineRunMessageId = SelectMaxIdFromTable("SELECT MAX(SCRIPT_LINE_RUN_ID) FROM QAW_SCRIPT_LINE_RUN_MESSAGE_V2");
+                    nextScriptLineRunMessageId = SelectMaxIdFromTable("SELECT MAX(SCRIPT_LINE_RUN_MESSAGE_ID) FROM QAW_SCRIPT_LINE_RUN_MESSAGE_V2");
                 }
                 nextScriptLineRunMessageId = Math.Max(nextScriptLineRunMessageId, SelectMaxIdFromTable("SELECT MAX(SCRIPT_LINE_RUN_MESSAGE_ID) FROM QAW_SCRIPT_LINE_RUN_MESSAGE"));
             }

@@ -70,13 +70,13 @@ namespace PlaybackHistory
 				db.BindInt16ParamToCommand(cmd, "@sessionType", (short)sessionType);
 				db.BindInt32ParamToCommand(cmd, "@protocolVersion", 4);
 				db.BindDateTimeParamToCommand(cmd, "@startTime", startTime);
-				// A new session has no end time yet, and its run state starts as NIL until the
-				// ended event updates it.
+				// A new session has no end time yet, and it is ACTIVE until the ended event updates
+				// its run state.
 				db.BindNullDateTimeParamToCommand(cmd, "@endTime");
 				db.BindShortStringParamToCommand(cmd, "@userName", this.userName);
 				db.BindBoolParamToCommand(cmd, "@lsAuthenticated", lsAuthenticated);
 				db.BindLongStringParamToCommand(cmd, "@containerName", containerName);
-				db.BindInt16ParamToCommand(cmd, "@runState", (short)RunState.NIL);
+				db.BindInt16ParamToCommand(cmd, "@runState", (short)RunState.ACTIVE);
 				db.BindLongStringParamToCommand(cmd, "@containerFileName", containerFileName);
 				db.BindShortStringParamToCommand(cmd, "@hostName", hostName);
 				db.BindNullableBoolParamToCommand(cmd, "@isRemote", isRemote);

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Capture.DNET2
+namespace Capture.DNET11
 {
 	/// <summary>
 	/// Auto-generated class for control supported command properties
