@@ -15,8 +15,10 @@ namespace Example
             switch (part)
             {
                 case "licence": return LicenceExample.Run(rest);
+                case "history": return HistoryExample.Run(rest);
+                case "capture": return CaptureExample.Run(rest);
                 default:
-                    Console.WriteLine("usage: Example licence <host> <port>");
+                    Console.WriteLine("usage: Example licence <host> <port> | history <folder> | capture [module folder]");
                     return 1;
             }
         }
