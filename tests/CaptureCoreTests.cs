@@ -11,6 +11,7 @@ namespace Tests
     /// The managed jobs of the capture core: the spyconfig filter, the module list, command value
     /// parsing, property value types and the token and symbol registry.
     /// </summary>
+    [Collection("Capture")]
     public class CaptureCoreTests
     {
         public class FilterBase { }

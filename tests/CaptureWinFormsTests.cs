@@ -10,6 +10,7 @@ namespace Tests
     /// What of the Windows Forms capture module runs without Win32: the core's entry points on
     /// elements the module makes (needs an X display, e.g. Xvfb).
     /// </summary>
+    [Collection("Capture")]
     public class CaptureWinFormsTests
     {
         [Fact]
