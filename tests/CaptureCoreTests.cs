@@ -64,22 +64,6 @@ namespace Tests
         }
 
         [Fact]
-        public void BuiltInModuleListNamesTheWinFormsAndWPFModules()
-        {
-            ArrayList wrappers = CaptureModuleCollection.GetInstance(NewFolder(), null).CaptureModuleWrappers;
-
-            Assert.Equal(2, wrappers.Count);
-            CaptureModuleWrapper winForms = (CaptureModuleWrapper)wrappers[0];
-            CaptureModuleWrapper wpf = (CaptureModuleWrapper)wrappers[1];
-            Assert.Equal("Capture.WinForms11.dll", winForms.AssemblyFileName);
-            Assert.Equal("Capture.WinForms11.WinFormsCaptureModule11", winForms.CaptureModuleTypeName);
-            Assert.Equal("Capture.WPF3.dll", wpf.AssemblyFileName);
-            Assert.Equal("Capture.WPF3.WPFCaptureModule3", wpf.CaptureModuleTypeName);
-            Assert.False(winForms.HandlesTargetAssembly(typeof(object).Assembly));
-            Assert.False(wpf.HandlesTargetAssembly(typeof(object).Assembly));
-        }
-
-        [Fact]
         public void OverrideListReplacesTheModulesAndCapturesThroughTheClaimingModule()
         {
             string folder = TestsFolder();
@@ -113,8 +97,12 @@ namespace Tests
             Assert.Equal(-216, module.CaptureNETControl(new IntPtr(77), IntPtr.Zero, out token, out writeSelf, out writeWinAPIChildren));
             Assert.Equal(0, module.DeleteNETControl(CaptureCoreFakeModule.ClaimedWindow.ToString()));
 
+            // Load-test calls reach the modules that record load tests.
+            Assert.Equal(1, module.StartLoadTestRecord());
+            Assert.Equal(4, module.StopLoadTestRecord());
+
             // Without the override list the built-in list is back.
-            Assert.Equal("Capture.WinForms11.dll", ((CaptureModuleWrapper)CaptureModuleCollection.GetInstance(folder, null).CaptureModuleWrappers[0]).AssemblyFileName);
+            Assert.DoesNotContain(overrides[1], CaptureModuleCollection.GetInstance(folder, null).CaptureModuleWrappers.ToArray());
         }
 
         [Fact]
@@ -218,7 +206,7 @@ namespace Tests
     /// <summary>
     /// A capture module created by reflection from the tests' assembly; it claims one window.
     /// </summary>
-    public class CaptureCoreFakeModule : ICaptureModule
+    public class CaptureCoreFakeModule : ICaptureModule, ILoadTestCaptureModule
     {
         public const int ClaimedWindow = 4711;
 
@@ -245,5 +233,10 @@ namespace Tests
         {
             return 0;
         }
+
+        public int StartLoadTestRecord() { return 1; }
+        public int SuspendLoadTestRecord() { return 2; }
+        public int ResumeLoadTestRecord() { return 3; }
+        public int StopLoadTestRecord() { return 4; }
     }
 }

@@ -26,16 +26,6 @@ namespace Capture.DNET11
             this.captureModuleTypeName = captureModuleTypeName;
         }
 
-        public string AssemblyFileName
-        {
-            get { return this.assemblyFileName; }
-        }
-
-        public string CaptureModuleTypeName
-        {
-            get { return this.captureModuleTypeName; }
-        }
-
         public bool HandlesTargetAssembly(Assembly assembly)
         {
             return this.handlesTargetAssembly(assembly);
