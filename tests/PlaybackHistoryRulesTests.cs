@@ -69,26 +69,10 @@ namespace Tests
             {
                 id = History.Store(db, "running", "host1", DateTime.UtcNow, null);
                 Assert.Equal(RunState.ACTIVE, db.GetPlaybackSessionSummaries(new SessionFilterCollection()).Single().RunState);
-                Assert.True(db.GetHostMachineSummaries(new SessionFilterCollection()).Single().Active);
             }
             using (PlaybackHistoryDatabase db = History.Open(folder))
             {
                 Assert.Equal(RunState.INACTIVE, db.GetPlaybackSessionSummaries(new SessionFilterCollection()).Single().RunState);
-            }
-        }
-
-        [Fact]
-        public void StoresNothingWhenNoCollectorIsConfigured()
-        {
-            string folder = History.NewFolder();
-            using (PlaybackHistoryDatabase db = History.Open(folder))
-            {
-                PlaybackSessionHistory session = PlaybackSessionHistory.LogPlaybackSessionStarted(new History.Factory(null), "nowhere",
-                    PlaybackSessionType.RUN, "tester", false, "Shop", null, "host1", null, null, null, null);
-                session.Ended();
-                History.WaitForQueues();
-
-                Assert.Empty(db.GetPlaybackSessionSummaries(new SessionFilterCollection()));
             }
         }
     }

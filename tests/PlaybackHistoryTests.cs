@@ -412,11 +412,24 @@ namespace Tests
         public void UpgradesAVersion3Database()
         {
             string folder = History.NewFolder();
+            long id;
             using (PlaybackHistoryDatabase db = History.Open(folder))
             {
-                History.Store(db, "old", "host1", DateTime.UtcNow, RunState.SUCCEEDED);
+                id = History.Store(db, "old", "host1", DateTime.UtcNow, RunState.SUCCEEDED);
             }
-            History.Sql(folder, "UPDATE QAW_DB_VERSION SET DB_VERSION = '3'");
+            // Legacy rows, their foreign keys without ON DELETE CASCADE as version 3 had them.
+            History.Sql(folder, "CREATE TABLE QAW_SCRIPT_RUN_V2 (SCRIPT_RUN_ID INTEGER PRIMARY KEY, PLAYBACK_SESSION_ID INTEGER REFERENCES QAW_PLAYBACK_SESSION (PLAYBACK_SESSION_ID) ON DELETE CASCADE, " +
+                "SCRIPT_NAME VARCHAR(1024), START_TIME DATETIME, RUN_NUMBER INTEGER, SEQUENCE_NUMBER INTEGER);" +
+                "CREATE TABLE QAW_SCRIPT_LINE_RUN_V2 (SCRIPT_LINE_RUN_ID INTEGER PRIMARY KEY, SCRIPT_RUN_ID INTEGER REFERENCES QAW_SCRIPT_RUN_V2 (SCRIPT_RUN_ID), PARENT_SCRIPT_LINE_RUN_ID INTEGER, " +
+                "RUN_STATE SMALLINT, START_TIME DATETIME, END_TIME DATETIME, CONTEXT_SWITCH_NUMBER INTEGER, LINE_NUMBER INTEGER, LINE_TEXT VARCHAR(1024), SEQUENCE_NUMBER INTEGER);" +
+                "CREATE UNIQUE INDEX IDX_QAWSLR_SEQ_V2 ON QAW_SCRIPT_LINE_RUN_V2 (SCRIPT_RUN_ID, SEQUENCE_NUMBER);" +
+                "CREATE TABLE QAW_SCRIPT_LINE_RUN_MESSAGE_V2 (SCRIPT_LINE_RUN_MESSAGE_ID INTEGER PRIMARY KEY, SCRIPT_LINE_RUN_ID INTEGER REFERENCES QAW_SCRIPT_LINE_RUN_V2 (SCRIPT_LINE_RUN_ID), " +
+                "SCRIPT_LINE_RUN_MESSAGE_TYPE SMALLINT, MESSAGE_TEXT VARCHAR(1024), SEQUENCE_NUMBER INTEGER);" +
+                "CREATE UNIQUE INDEX IDX_QAWSLRM_SEQ_V2 ON QAW_SCRIPT_LINE_RUN_MESSAGE_V2 (SCRIPT_LINE_RUN_ID, SEQUENCE_NUMBER);" +
+                "INSERT INTO QAW_SCRIPT_RUN_V2 VALUES (1, " + id + ", 'Main', '2020-01-01 00:00:00', 1, 1);" +
+                "INSERT INTO QAW_SCRIPT_LINE_RUN_V2 VALUES (1, 1, NULL, 1, '2020-01-01 00:00:01', NULL, 0, 3, 'Go', 2);" +
+                "INSERT INTO QAW_SCRIPT_LINE_RUN_MESSAGE_V2 VALUES (1, 1, 3, 'hello', 3);" +
+                "UPDATE QAW_DB_VERSION SET DB_VERSION = '3'");
 
             using (PlaybackHistoryDatabase db = History.Open(folder))
             {
@@ -424,6 +437,7 @@ namespace Tests
                 Assert.Single(db.GetPlaybackSessionSummaries(new SessionFilterCollection()));
             }
             Assert.Equal("4", History.Sql(folder, "SELECT DB_VERSION FROM QAW_DB_VERSION"));
+            Assert.Equal(1, History.Count(folder, "QAW_SCRIPT_LINE_RUN_MESSAGE_V2"));
         }
 
         [Fact]

@@ -1466,11 +1466,16 @@ namespace PlaybackHistory {
         /// <summary>
         /// Runs every command in one transaction, and only if the table exists. If any command
         /// fails, the exception propagates and disposing the uncommitted transaction rolls back the
-        /// earlier commands.
+        /// earlier commands. Foreign key checks are off on this connection, as the SQLite table
+        /// rebuilds expect: a renamed table that still has child rows is dropped.
         /// </summary>
         internal void RunCommandsIfTableExists(string tableName, IEnumerable<string> commands) {
             using (DbConnection connection = Connect()) {
                 if (TableExists(connection, tableName)) {
+                    using (DbCommand command = connection.CreateCommand()) {
+                        command.CommandText = "PRAGMA foreign_keys = OFF";
+                        command.ExecuteNonQuery();
+                    }
                     using (DbTransaction transaction = connection.BeginTransaction()) {
                         foreach (string commandText in commands) {
                             using (DbCommand command = transaction.Connection.CreateCommand()) {
