@@ -47,7 +47,7 @@ namespace Example
         /// Opens, or creates, history.db in the folder, with the creation script that ships beside
         /// the PlaybackHistory assembly.
         /// </summary>
-        public static PlaybackHistoryDatabase Open(string folder)
+        private static PlaybackHistoryDatabase Open(string folder)
         {
             string scriptsDir = Path.Combine(Path.GetDirectoryName(typeof(PlaybackHistoryDatabase).Assembly.Location), "scripts");
             DatabaseConnectionRequirements requirements = new DatabaseConnectionRequirements("System.Data.SQLite",
@@ -59,7 +59,7 @@ namespace Example
         /// <summary>
         /// Blocks until every session's event queue has stored its events.
         /// </summary>
-        public static void WaitForQueues()
+        private static void WaitForQueues()
         {
             ManualResetEvent done = new ManualResetEvent(false);
             PlaybackEventQueue.WaitForCompletion(() => done.WaitOne(), () => done.Set());

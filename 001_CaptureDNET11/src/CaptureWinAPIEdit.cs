@@ -27,9 +27,6 @@ namespace Capture.DNET11
 
 		const uint EM_GETSEL = 0x00B0;
 
-		[DllImport("user32.dll", CharSet = CharSet.Auto)]
-		private static extern IntPtr SendMessage(IntPtr hWnd, uint msg, ref int wParam, ref int lParam);
-
 		public CaptureWinAPIEdit(WindowHandleInfo windowHandleInfo)
 			: base(windowHandleInfo, Constants.EDITBOX_CONTROL)
 		{
@@ -50,7 +47,7 @@ namespace Capture.DNET11
 				// with no selection both are the caret position.
 				int selectionStart = 0;
 				int selectionEnd = 0;
-				SendMessage(this.windowHandleInfo.WindowHandle, EM_GETSEL, ref selectionStart, ref selectionEnd);
+				NativeUtils.SendMessage(this.windowHandleInfo.WindowHandle, EM_GETSEL, ref selectionStart, ref selectionEnd);
 
 				base.AddProperty(Constants.PROPERTY_TEXT, false, text);
 				base.AddProperty(Constants.PROPERTY_MULTIPLELINES, false, (style & ES_MULTILINE) == ES_MULTILINE);

@@ -19,29 +19,6 @@ namespace Capture.WPF3
         {
         }
 
-        public override int CollectInformation(IntPtr captureConfigHandle)
-        {
-            int returnCode = base.CollectInformation(captureConfigHandle);
-            if (returnCode == 0)
-            {
-                ToolBar toolBar = elementInfo.FrameworkElement as ToolBar;
-
-                Rectangle overflowButtonRectangle = Rectangle.Empty;
-                FrameworkElement overflowButton = toolBar.Template != null ? toolBar.Template.FindName("OverflowButton", toolBar) as FrameworkElement : null;
-                if (overflowButton != null)
-                {
-                    System.Drawing.Point[] overflowButtonPolygon = new System.Drawing.Point[0];
-                    overflowButtonRectangle = GetScreenRelativeRectangleAndPolygon(overflowButton, elementInfo.WindowFrameworkElement, ref overflowButtonPolygon);
-                }
-
-                AddProperty("Has Overflow", false, toolBar.HasOverflowItems);
-                AddProperty("Overflow Button Rectangle", false, overflowButtonRectangle);
-                AddProperty("Overflow Visible", false, toolBar.IsOverflowOpen);
-            }
-
-            return returnCode;
-        }
-
         protected override string GetItemArchetype()
         {
             return "MenuItem";

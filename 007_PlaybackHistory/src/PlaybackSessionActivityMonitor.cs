@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 
 namespace PlaybackHistory
 {
@@ -8,11 +7,8 @@ namespace PlaybackHistory
     /// </summary>
     internal sealed class PlaybackSessionActivityMonitor : IDisposable
     {
-        private const int CHECK_INTERVAL_MS = 60000;
-
         private readonly PlaybackHistoryDatabase db;
-        private readonly object timerLock = new object();
-        private Timer timer;
+        private System.Timers.Timer timer = new System.Timers.Timer(60000);
 
         public PlaybackSessionActivityMonitor(PlaybackHistoryDatabase db)
         {
@@ -21,41 +17,24 @@ namespace PlaybackHistory
 
         public void Start()
         {
-            lock (timerLock)
-            {
-                if (timer == null && !IsDisposed)
-                {
-                    timer = new Timer(timer_Elapsed, null, CHECK_INTERVAL_MS, CHECK_INTERVAL_MS);
-                }
-            }
+            timer.Elapsed += timer_Elapsed;
+            timer.Start();
         }
 
-        private void timer_Elapsed(object state)
+        void timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // The database logs and swallows its own errors; nothing may leave the timer thread.
-            try
-            {
-                db.UpdatePlaybackSessionRunStatesBasedOnInactivity();
-            }
-            catch (Exception)
-            {
-            }
+            // The database logs its own errors.
+            db.UpdatePlaybackSessionRunStatesBasedOnInactivity();
         }
 
         public void Dispose()
         {
-            lock (timerLock)
+            if (timer != null)
             {
-                IsDisposed = true;
-
-                if (timer != null)
-                {
-                    timer.Dispose();
-                    timer = null;
-                }
+                timer.Stop();
+                timer.Dispose();
+                timer = null;
             }
         }
-
-        public bool IsDisposed { get; private set; }
     }
 }
