@@ -51,7 +51,7 @@ namespace Example
         {
             string scriptsDir = Path.Combine(Path.GetDirectoryName(typeof(PlaybackHistoryDatabase).Assembly.Location), "scripts");
             DatabaseConnectionRequirements requirements = new DatabaseConnectionRequirements("System.Data.SQLite",
-                "Data Source=" + Path.Combine(folder, "history.db"), scriptsDir, new[] { folder });
+                "Data Source=" + Path.Combine(folder, "history.db") + ";DateTimeKind=Utc", scriptsDir, new[] { folder });
             return new PlaybackHistoryDatabase(requirements, (text, type) => Console.Error.WriteLine(type + ": " + text),
                 ServerContainerUid, Path.Combine(folder, "DataRemovalSchedule.xml"), 0);
         }

@@ -11,7 +11,7 @@ namespace Example
         {
             string part = args.Length > 0 ? args[0] : "";
             string[] rest = new string[Math.Max(0, args.Length - 1)];
-            Array.Copy(args, 1, rest, 0, rest.Length);
+            Array.Copy(args, Math.Min(1, args.Length), rest, 0, rest.Length);
             switch (part)
             {
                 case "licence": return LicenceExample.Run(rest);

@@ -57,10 +57,10 @@ namespace Tests
             Assert.Equal(0, new DNETCaptureModule().SetDllPath(NewFolder()));
             Assert.Equal(typeof(FilterExact).FullName, FilterSystem.Instance.FindFilter(new FilterExact()).ClassName);
 
-            // The file shipped beside the core loads.
+            // The shipped file loads and names no extra properties.
             FilterSystem shipped = new FilterSystem();
             new SystemFilterBuilder().LoadFilter(Path.Combine(TestsFolder(), "spyconfig.xml"), shipped);
-            Assert.NotNull(shipped.FindFilter(new FilterGrandChild()));
+            Assert.Null(shipped.FindFilter(new FilterGrandChild()));
         }
 
         [Fact]

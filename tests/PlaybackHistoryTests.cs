@@ -36,7 +36,7 @@ namespace Tests
 
         public static string ConnectionString(string folder)
         {
-            return "Data Source=" + Path.Combine(folder, "history.db");
+            return "Data Source=" + Path.Combine(folder, "history.db") + ";DateTimeKind=Utc";
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace Tests
 
         /// <summary>
         /// Records one session through the public API: a script run with a line, a function frame
-        /// and a warning, then a failing script run; waits until the queue has stored it all.
+        /// and a warning, then a failing script run whose line writes an output and an error; waits until the queue has stored it all.
         /// </summary>
         public static long Record(PlaybackHistoryDatabase db, string name)
         {
@@ -90,6 +90,7 @@ namespace Tests
             ScriptRunHistory checkout = session.CurrentScriptRun;
             checkout.PushStackFrame("Checkout", "Checkout", null, null, false);
             checkout.CurrentStackFrame.LogScriptLineRunStarted("Verify total", 4);
+            checkout.CurrentStackFrame.CurrentScriptLineRun.OutputOccurred("checking");
             checkout.CurrentStackFrame.CurrentScriptLineRun.ErrorOccurred("total was 13.50");
             checkout.CurrentStackFrame.CurrentScriptLineRun.Ended();
             checkout.PopStackFrame(true);
@@ -205,7 +206,7 @@ namespace Tests
                 Assert.Equal("slow", frames[1].ScriptLineRuns.Single().Messages.Single().Text);
                 ScriptLineRunDetails failed = runs[1].StackFrames.Single().ScriptLineRuns.Single();
                 Assert.Equal(RunState.FAILED, failed.RunState);
-                Assert.Equal(MessageType.UNHANDLED_ERROR, failed.Messages.Single().Type);
+                Assert.Equal(new[] { MessageType.OUTPUT, MessageType.UNHANDLED_ERROR }, failed.Messages.Select(m => m.Type).ToArray());
             }
         }
 
@@ -310,7 +311,10 @@ namespace Tests
             {
                 long id = History.Record(db, "lines");
 
-                Assert.Equal(new[] { 4, 10 }, db.GetLastLinesForPlaybackSession(id, 2).Select(l => l.LineNumber).OrderBy(n => n));
+                ScriptLineRunDetails[] lines = db.GetLastLinesForPlaybackSession(id, 2);
+                Assert.Equal(new[] { 4, 10 }, lines.Select(l => l.LineNumber).OrderBy(n => n));
+                // A line with two messages comes back once, with both in order.
+                Assert.Equal(new[] { "checking", "total was 13.50" }, lines.Single(l => l.LineNumber == 4).Messages.Select(m => m.Text));
             }
         }
 

@@ -7,8 +7,8 @@ namespace Capture.DNET11
 {
     /// <summary>
     /// Names a capture module by its assembly file and type, and says which target applications it
-    /// handles. The module is created when it is first needed, from the assembly file beside the
-    /// capture core, with its (string dllPath) constructor; a subclass may set it directly.
+    /// handles. The module is created when it is first needed, from the assembly file in the folder
+    /// handed to SetDllPath, with its (string dllPath) constructor; a subclass may set it directly.
     /// </summary>
     [ComVisible(false)]
     public class CaptureModuleWrapper

@@ -2417,13 +2417,19 @@ namespace PlaybackHistory {
 
             Func<DbDataReader, object> readResults = delegate(DbDataReader reader) {
                 List<ScriptLineRunDetails> results = new List<ScriptLineRunDetails>();
+                Dictionary<long, ScriptLineRunDetails> linesById = new Dictionary<long, ScriptLineRunDetails>();
                 while (reader.Read()) {
-                    ScriptLineRunDetails lineDetails = GetScriptLineRunDetailsResult(reader, null);
+                    ScriptLineRunDetails lineDetails;
+                    // The join gives a row per message, so a line's later rows only add messages.
+                    if (!linesById.TryGetValue(GetInt64Result(reader, "SCRIPT_LINE_RUN_ID"), out lineDetails)) {
+                        lineDetails = GetScriptLineRunDetailsResult(reader, null);
+                        linesById.Add(lineDetails.Id, lineDetails);
+                        results.Add(lineDetails);
+                    }
                     ScriptLineRunMessageDetails messageDetails = GetScriptLineRunMessageDetailsResult(reader);
                     if (messageDetails != null) {
                         lineDetails.AddMessage(messageDetails);
                     }
-                    results.Add(lineDetails);
                 }
                 return results.ToArray();
             };
