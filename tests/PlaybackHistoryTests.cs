@@ -63,7 +63,8 @@ namespace Tests
 
         /// <summary>
         /// Records one session through the public API: a script run with a line, a function frame
-        /// and a warning, then a failing script run whose line writes an output and an error; waits until the queue has stored it all.
+        /// and a warning, then a failing script run whose line writes an output and an error; waits
+        /// until the queue has stored it all.
         /// </summary>
         public static long Record(PlaybackHistoryDatabase db, string name)
         {
