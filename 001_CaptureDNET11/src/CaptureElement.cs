@@ -258,6 +258,8 @@ namespace Capture.DNET11
 					else if (info.Name == "NoOp")
 					{
 						// Special NO-OP case, for simply saving an object to a captured information id.
+						resultValue = target;
+						resultValueReturned = true;
 						break;
 					}
 					else if (info.Name == "MemberName")
