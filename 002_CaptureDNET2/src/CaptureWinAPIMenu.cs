@@ -65,6 +65,7 @@ namespace Capture.DNET2
 				CaptureWinAPIMenu.MenuType menuType = this.captureMenuType;
 				bool isContextMenu = menuType == CaptureWinAPIMenu.MenuType.CONTEXT;
 				this.containsFocus = false;
+				bool visible = false;
 				System.Drawing.Rectangle menuRect = System.Drawing.Rectangle.Empty;
 				bool menuFlag = false;
 				IntPtr menuHandle = IntPtr.Zero;
@@ -80,13 +81,13 @@ namespace Capture.DNET2
 						if (screenRelativeCoordinates.Width > 0)
 						{
 							screenRelativeCoordinates = base.windowHandleInfo.ScreenRelativeCoordinates;
-							int height = screenRelativeCoordinates.Height;
+							visible = screenRelativeCoordinates.Height > 0;
 						}
 					}
 				}
 				else if (menuRect.Width > 0)
 				{
-					int height = menuRect.Height;
+					visible = menuRect.Height > 0;
 				}
 				bool enabled = base.windowHandleInfo.Enabled;
 				bool hasMinimizeButton = false;
@@ -144,9 +145,9 @@ namespace Capture.DNET2
 					}
 				}
 				base.AddProperty("Subtype", false, this.GetSubType());
-				// Visible and Transient both follow isContextMenu, so they are true only for
-				// context menus.
-				base.AddProperty("Visible", false, isContextMenu);
+				// Visible follows the menu dimensions read above; Transient follows
+				// isContextMenu, so it is true only for context menus.
+				base.AddProperty("Visible", false, visible);
 				base.AddProperty("Enabled", false, enabled);
 				base.AddProperty("Transient", false, isContextMenu);
 				base.AddProperty("Focused", false, this.containsFocus);
