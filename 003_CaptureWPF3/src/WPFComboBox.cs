@@ -247,7 +247,7 @@ namespace Capture.WPF3
                                 rv = AddIndexedRequestedItem(index);
                             }
 
-                            prevValue = commandInfo.Value;
+                            prevValue = Int32.TryParse(commandInfo.Value.ToString(), out index) ? (object)index : commandInfo.Value;
                         }
                         else if (commandInfo.Name == "NoOp")
                         {
