@@ -75,6 +75,13 @@ namespace Capture.WPF3
                 //Set the ZIndex
                 base.AddProperty("ZIndex", true, zIndex);
 
+                // Without a FrameworkElement there is nothing further to read from the element.
+                if (elementInfo.FrameworkElement == null)
+                {
+                    base.AddProperty("Automation Id", false, string.Empty);
+                    return returnValue;
+                }
+
                 //Get parent information, but only for debugging. This info is not interesting for customers typically.
                 DependencyObject parent = elementInfo.FrameworkElement.Parent;
                 DependencyObject templatedParent = elementInfo.FrameworkElement.TemplatedParent;
