@@ -526,8 +526,8 @@ namespace Capture.WPF3
                     // Because our item generation does not start at index 0, GenerateNext's newlyRealized flag returned can be unreliable (i.e. newlyRealized may be false). Microsoft recommends that the application should call PrepareItemContainer in this case.
                     bool isNewItem = false;
                     DependencyObject newItem = generator.GenerateNext(out isNewItem);
-                    // A container that is not new is returned without being prepared again.
-                    if (isNewItem)
+                    // The container is prepared even when it is not reported as new.
+                    if (newItem != null)
                     {
                         // We should add the new item to the visual tree in order for PrepareItemContainer and BringItemIntoView to work properly.
                         // Unfortunately, we can't do it because we don't know how to insert the item into visual tree
