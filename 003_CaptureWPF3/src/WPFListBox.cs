@@ -189,7 +189,7 @@ namespace Capture.WPF3
         }
 
         /// <summary>
-        /// Clears through the non-generic IList so the call works in every selection mode. Any
+        /// Clears SelectedItem in single mode and the SelectedItems list otherwise. Any
         /// exception is reported as INVALID_WPF_LB_SELECTION.
         /// </summary>
         private int ClearSelection()
@@ -198,7 +198,14 @@ namespace Capture.WPF3
             try
             {
                 System.Windows.Controls.ListBox msLB = ElementInfo.FrameworkElement as System.Windows.Controls.ListBox;
-                (msLB.SelectedItems as System.Collections.IList).Clear();
+                if(msLB.SelectionMode == System.Windows.Controls.SelectionMode.Single)
+                {
+                    msLB.SelectedItem = null;
+                }
+                else
+                {
+                    (msLB.SelectedItems as System.Collections.IList).Clear();
+                }
             }
             catch (Exception)
             {
