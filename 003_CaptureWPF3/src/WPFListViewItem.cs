@@ -205,7 +205,7 @@ namespace Capture.WPF3
 
                             if (rv == (int)CaptureReturnTypes.Success)
                             {
-                                if (!haveRelativeRectProp)
+                                if (!haveRelativeRectProp && subItem.LabelRectangle != Rectangle.Empty)
                                 {
                                     labelRect = subItem.LabelRectangle;
                                     labelPolygon = subItem.LabelPolygon;
