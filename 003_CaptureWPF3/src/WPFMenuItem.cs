@@ -126,6 +126,7 @@ namespace Capture.WPF3 {
 			// been skipped for an uncaptured popup.
 			int returnCode = SetSubmenu(popup);
 			if (returnCode == 0) {
+				hasUncapturedPopup = false;
 				returnCode = DoPostCollectFiltering();
 			}
 			return returnCode;
