@@ -45,7 +45,7 @@ namespace Capture.WPF3 {
 					if (item != null) {
 						if (item is FrameworkElement) {
 							// If the object is a framework element, then extract its text
-							selectedtItemText = CalculateTextOfFrameworkElement(tabControl.SelectedItem as TabItem);
+							selectedtItemText = CalculateTextOfFrameworkElement(item as FrameworkElement);
 						} else {
 							// otherwise, just use the stringized value of the item
 							selectedtItemText = item.ToString();
