@@ -81,6 +81,10 @@ namespace Capture.Interop.UIAutomationCore
         /// reordering or inserting a member calls the wrong native method. Only the leading members
         /// are declared, so members may be appended but never skipped.
         /// </summary>
+        void _Reserved01();
+        void _Reserved02();
+        void _Reserved03();
+
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
         IUIAutomationElement ElementFromHandle(
             [System.Runtime.InteropServices.In] System.IntPtr hwnd);
@@ -88,6 +92,16 @@ namespace Capture.Interop.UIAutomationCore
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
         IUIAutomationElement ElementFromPoint(
             [System.Runtime.InteropServices.In] tagPOINT pt);
+
+        void _Reserved04();
+        void _Reserved05();
+        void _Reserved06();
+        void _Reserved07();
+        void _Reserved08();
+        void _Reserved09();
+        void _Reserved10();
+        void _Reserved11();
+        void _Reserved12();
 
         /// <summary>
         /// A property getter takes one vtable slot, at this position, between ElementFromPoint and
@@ -99,14 +113,22 @@ namespace Capture.Interop.UIAutomationCore
             get;
         }
 
+        void _Reserved13();
+        void _Reserved14();
+
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
         IUIAutomationCacheRequest CreateCacheRequest();
+
+        void _Reserved15();
+        void _Reserved16();
 
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
         IUIAutomationCondition CreatePropertyCondition(
             [System.Runtime.InteropServices.In] int propertyId, 
             [System.Runtime.InteropServices.In] [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Struct)] 
             object value);
+
+        void _Reserved17();
 
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
         IUIAutomationCondition CreateAndCondition(
@@ -118,6 +140,8 @@ namespace Capture.Interop.UIAutomationCore
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
         IUIAutomationCondition CreateAndConditionFromArray(
             [System.Runtime.InteropServices.In] IUIAutomationCondition[] conditions);
+
+        void _Reserved18();
 
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
         IUIAutomationCondition CreateOrCondition(
@@ -134,11 +158,14 @@ namespace Capture.Interop.UIAutomationCore
     public interface IUIAutomationCacheRequest
     {
         /// <summary>
-        /// The slot order must follow the native cache request: AddProperty, AddPattern, then the
+        /// The slot order must follow the native cache request: AddProperty, AddPattern, Clone, then the
         /// getter and setter of each property.
         /// </summary>
         void AddProperty([System.Runtime.InteropServices.In] int propertyId);
         void AddPattern([System.Runtime.InteropServices.In] int patternId);
+
+        [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.Interface)]
+        IUIAutomationCacheRequest Clone();
 
         /// <summary>
         /// Each property takes two slots, get then set, in this order.
