@@ -348,7 +348,11 @@ namespace Capture.UIA
             }
             catch (InvalidOperationException)
             {
-                // Unlike Click, a COMException is not caught here and goes up to the caller.
+                // As with Click, a failed toggle call reports the command as unsupported.
+                returnValue = toggleFailureStateExitCode;
+            }
+            catch (COMException)
+            {
                 returnValue = toggleFailureStateExitCode;
             }
             return returnValue;
