@@ -429,8 +429,8 @@ namespace Capture.UIA
         /// </summary>
         static UIAutomationCore.IUIAutomationCondition DesiredDayCondition(UIAutomationCore.IUIAutomation iUIAutomation, DateTime dateToSet)
         {
-            string dayViewCondition = dateToSet.ToString("dddd, MMMM dd, yyyy");
-            // The day number has no leading zero, while "dd" above pads to two digits.
+            string dayViewCondition = dateToSet.ToLongDateString();
+            // The day number has no leading zero.
             string monthViewCondition = dateToSet.Day.ToString();
             UIAutomationCore.IUIAutomationCondition dayViewProvider = iUIAutomation.CreatePropertyCondition(UIA_NamePropertyId, dayViewCondition);
             UIAutomationCore.IUIAutomationCondition monthViewProvider = iUIAutomation.CreatePropertyCondition(UIA_NamePropertyId, monthViewCondition);
