@@ -114,8 +114,8 @@ namespace Capture.UIA
         /// </summary>
         private readonly ManualResetEvent mainAppExitedEvent = new ManualResetEvent(false);
         /// <summary>
-        /// Set exactly once by the server thread after StartOopCaptureServer returns 0; Start
-        /// blocks on it, so a failed setup leaves Start waiting forever.
+        /// Set once by the server thread after StartOopCaptureServer returns 0, or when setup
+        /// fails; Start blocks on it until then.
         /// </summary>
         private AutoResetEvent startedProcessingMessages = new AutoResetEvent(false);
         /// <summary>
@@ -358,8 +358,8 @@ namespace Capture.UIA
                 //   that name so it can set up the interprocess communication link properly.
                 returnValue = uiaCaptureModule.SetDllPath(this.dllPath);
 
-                // If SetDllPath fails, startedProcessingMessages is never set and Start stays
-                // blocked.
+                // If SetDllPath fails, startedProcessingMessages is set at the end of this method
+                // so Start returns.
                 if (returnValue == 0)
                 {
                     // Get the unmanaged representation of the interface pointer we want to send
@@ -381,8 +381,8 @@ namespace Capture.UIA
                                                                                                msgAvailableEventHandle,
                                                                                                uiaCaptureModuleHandle,
                                                                                                dllPath);
-                            // A nonzero result from StartOopCaptureServer also leaves
-                            // startedProcessingMessages unset, so Start keeps waiting.
+                            // A nonzero result from StartOopCaptureServer is also reported
+                            // to Start at the end of this method.
                             if (returnValue == 0)
                             {
                                 // Notify anyone waiting that we are ready to start processing messages.
@@ -396,8 +396,8 @@ namespace Capture.UIA
                                 //   get an opportunity to release those resources properly.
                                 bool performCleanShutdown = true;
                                 // The finally after this try calls StopCaptureServer unless the
-                                // SEH path turned it off, and it runs even when a deferred
-                                // exception is rethrown.
+                                // SEH path turned it off, and it runs when the loop ends on a
+                                // deferred exception.
                                 try
                                 {
                                     bool processMessages = true;
@@ -417,8 +417,8 @@ namespace Capture.UIA
                                         try
                                         {
                                             // No timeout is given, so this thread waits here until
-                                            // a message arrives or the main app exits; the stop
-                                            // signal does not wake it.
+                                            // a message arrives, the main app exits or a stop
+                                            // signal is received.
                                             int waitReturn = WaitHandle.WaitAny(eventHandles);
                                             // We are waiting for either the msgAvailableEvent or the mainAppExitedEvent.
                                             //   When waitReturn == 0 then the msgAvailableEvent was signaled and we should 
@@ -456,7 +456,7 @@ namespace Capture.UIA
                                             // visible here.
                                             int processMessageReturnValue = 0;
                                             // Exceptions from the ProcessCaptureServerMessage
-                                            //   call are caught and deferred into a higher level thread.
+                                            //   call are caught and handed to this thread.
                                             Exception processAMessageException = null;
                                             // The native call runs on its own thread so the stop
                                             // monitor can give it a limited time (one second) and
@@ -486,11 +486,9 @@ namespace Capture.UIA
                                                 }
                                                 catch (Exception exc)
                                                 {
-                                                    // Saved so the server thread can rethrow it after
-                                                    // Join; the rethrow here ends the worker thread with
-                                                    // that exception unhandled.
+                                                    // Saved so the server thread can act on it after
+                                                    // Join.
                                                     processAMessageException = exc;
-                                                    throw;
                                                 }
                                             };
 
@@ -527,22 +525,20 @@ namespace Capture.UIA
                                             finally
                                             {
                                                 // Clean up this process message thread and then
-                                                //   capture any exceptions that occurred in that thread's
-                                                //   processing and defer them to a higher level thread where
-                                                //   it can be properly handled (like show an error dialog and
-                                                //   restart).
+                                                //   check for any exception that occurred in that thread's
+                                                //   processing and stop the message loop if one did.
                                                 lock (this.processAMessageThreadLock)
                                                     this.processAMessageThread = null;
 
-                                                // A ThreadAbortException is not rethrown, so an
+                                                // A ThreadAbortException does not end the loop, so an
                                                 // aborted worker counts as a normal return and the
                                                 // loop keeps going.
                                                 if (processAMessageException != null &&
                                                     !(processAMessageException is ThreadAbortException))
                                                 {
-                                                    // Defer we the hell out of this exception and hope
-                                                    // that some caller up the thread stack knows how to handle it.
-                                                    throw processAMessageException;
+                                                    // End the message loop so the server shuts down
+                                                    // instead of failing at the top of this thread.
+                                                    processMessages = false;
                                                 }
                                             }
                                         }
@@ -569,6 +565,9 @@ namespace Capture.UIA
                         }
                     }
                 }
+                // Lets Start return when setup failed before the message loop began.
+                if (returnValue != 0)
+                    startedProcessingMessages.Set();
             }
         }
         #endregion
@@ -663,8 +662,15 @@ namespace Capture.UIA
                         //   or see if we should leave.
                         if (stopProcessingEvent.WaitOne())
                         {
-                            // A null thread means no message is being processed, so the signal is
-                            // ignored and the server thread is left waiting in WaitAny.
+                            // Wakes the message loop through index 1 so it ends even when no
+                            // message is being processed.
+                            try
+                            {
+                                this.mainAppExitedEvent.Set();
+                            }
+                            catch (ObjectDisposedException)
+                            {
+                            }
                             Thread localProcessAMessageThread = null;
                             lock (this.processAMessageThreadLock)
                                 localProcessAMessageThread = this.processAMessageThread;
