@@ -605,7 +605,7 @@ namespace Capture.UIA
 					}
 				}
 
-				if (!succeeded)
+				if (!succeeded && itemToSelect != null)
 				{
 					UIAListItem itemToSelectListItem = null;
 					// find the item to select
