@@ -313,6 +313,7 @@ namespace Capture.UIA
                                     // Use the displayed text as the format string for the new date.
                                     string newDate = dateToSet.ToString(normalizedDateFormat);
                                     valuePattern.SetValue(newDate);
+                                    nErrorCode = ControlCommandNoOpCode;
                                 }
                             }
                         }
@@ -320,8 +321,7 @@ namespace Capture.UIA
                 }
                 catch (Exception)
                 {
-                    // When the fallback works it still returns unknownErrorCode, because that
-                    // value was set before the fallback and is never cleared.
+                    // When the fallback fails it returns unknownErrorCode.
                     nErrorCode = unknownErrorCode;
                 }
             }
