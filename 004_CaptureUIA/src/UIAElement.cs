@@ -1733,9 +1733,9 @@ namespace Capture.UIA
 
                     if (!horizontalScrollBarOnLeft)
                     {
-                        // The page-left width is the percentage of the whole track. For example,
-                        // 40% of a 166 track is 66.
-                        pageUpLeft = (int)(horizontalScrollPercent / 100f * totalHorzionztalScrollArea);
+                        // The page-left width is the percentage of the track left after the thumb.
+                        // For example, 40% of a 166 track with an 83 thumb is 33.
+                        pageUpLeft = (int)(horizontalScrollPercent / 100f * (totalHorzionztalScrollArea - (int)((horizontalViewSize / 100f) * totalHorzionztalScrollArea)));
                     }
 
                     horzLocalScrollBarInfo.PageUpLeftRegionRectangle = Rectangle.FromLTRB(horzLocalScrollBarInfo.TopLeftArrowRectangle.Right,
