@@ -95,7 +95,7 @@ namespace Capture.UIA
 					int pageSize = 0;
 					// A range that fits in 0..1 is scaled to 0..100; for example value 0.25 with
 					// max 0.5 gives position 50.
-					if (maxValue <= 1 && minValue >= -double.Epsilon)
+					if (maxValue > 0 && maxValue <= 1 && minValue >= -double.Epsilon)
 					{
 						minScrollPos = 0;
 						maxScrollPos = 100;
