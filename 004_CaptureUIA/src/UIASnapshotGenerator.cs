@@ -329,9 +329,7 @@ namespace Capture.UIA
 
                     // Elements without their own native window use the window of their parent.
                     WindowHandleInfo windowHandleInfo = new WindowHandleInfo(automationElement.CachedNativeWindowHandle);
-                    // This dereferences the parent info without a null check, so it relies on any
-                    // element without its own window handle having a parent.
-                    if ((windowHandleInfo.WindowHandle == IntPtr.Zero) && (uiaParentElementInfo.WindowHandleInfo != null))
+                    if ((windowHandleInfo.WindowHandle == IntPtr.Zero) && (uiaParentElementInfo != null) && (uiaParentElementInfo.WindowHandleInfo != null))
                     {
                         windowHandleInfo = uiaParentElementInfo.WindowHandleInfo;
                     }
