@@ -18,7 +18,7 @@ namespace Capture.UIA
         /// <summary>
         /// Delegate for actions to be taken on UIAElements
         /// </summary>
-        protected delegate void UIAElementActionFn(UIAElement uiaElement, UIAElement parentUIAElement);
+        protected internal delegate void UIAElementActionFn(UIAElement uiaElement, UIAElement parentUIAElement);
 
         /// <summary>
         /// Delegate to determine if an action should be applied
@@ -918,7 +918,7 @@ namespace Capture.UIA
         /// <param name="maxDepth">Levels of child heirarchy to descend.  0 indicates only 
         /// look at this.UIA element, -1 indicates to descend all.</param>
         /// <returns>List of all of the actioned elements</returns>
-        protected IEnumerable<UIAElement> ApplyToAllDescendantsByCriteria(UIAElementActionFn actionFn, 
+        protected internal IEnumerable<UIAElement> ApplyToAllDescendantsByCriteria(UIAElementActionFn actionFn, 
             Predicate<UIAElement> shouldApplyFn, int maxDepth)
         {
             // This overload always continues the descent, so only maxDepth limits how deep it

@@ -506,7 +506,7 @@ namespace Capture.UIA
 
         /// <summary>
         /// An int value matches the "Index" given to a GridRow child. A string value searches only
-        /// children whose archetype is Grid, comparing the text of their left header item.
+        /// children whose archetype is GridRow, comparing the text of their left header item.
         /// </summary>
         private UIAElement ResolveRow(UIAElement currentGridElement, object commandValue)
         {
@@ -537,7 +537,7 @@ namespace Capture.UIA
                 else if ((commandValue is string) && (commandValue != null))
                 {
                     string searchStr = commandValue.ToString();
-                    List<UIAElement> grids = new List<UIAElement>(currentGridElement.FindAllChildren(delegate(UIAElement se) { return (se.GetArchetype() == "Grid"); }));
+                    List<UIAElement> grids = new List<UIAElement>(currentGridElement.FindAllChildren(delegate(UIAElement se) { return (se.GetArchetype() == "GridRow"); }));
                     Predicate<UIAElement> criteriaFn =
                         delegate(UIAElement childRow)
                         {
@@ -661,9 +661,9 @@ namespace Capture.UIA
                             return returnValue;
                         };
 
-                    // This walks this grid's descendants, not currentGridElement's. The match is
+                    // This walks currentGridElement's descendants. The match is
                     // taken from the captured variable rather than from the call.
-                    this.ApplyToAllDescendantsByCriteria(null, criteriaFn, 2); // GridCell->GridRow->Grid; 2 maximum descendant searching
+                    currentGridElement.ApplyToAllDescendantsByCriteria(null, criteriaFn, 2); // GridCell->GridRow->Grid; 2 maximum descendant searching
                 }
             }
 
@@ -677,7 +677,7 @@ namespace Capture.UIA
         private UIAElement ResolveHeader(UIAElement currentGridElement)
         {
             UIAElement header = currentGridElement;
-            if (currentGridElement.GetArchetype() == "GridHeaderItem")
+            if ((currentGridElement == null) || (currentGridElement.GetArchetype() == "GridHeaderItem"))
             {
                 // do nothing (if given the header, just return the header
             }
@@ -838,9 +838,9 @@ namespace Capture.UIA
                     {
                         if (command.Name == "SetValue")
                         {
-                            // A null command value throws NullReferenceException here, before the
-                            // parse's ArgumentNullException handler can apply.
-                            string commandValueStr = ((object)command.Value).ToString();
+                            // A null command value gives an empty string here, which the parse
+                            // rejects as a missing value.
+                            string commandValueStr = Convert.ToString((object)command.Value);
                             double commandValue = -1;
                             try
                             {
