@@ -171,12 +171,12 @@ namespace Capture.WinForms11
 
         // Add generic properties
         AddProperty("Focused", false, focusFlag);
-        // Each style flag is tested with a mask over the whole constant. Because DROPDOWNLIST (3)
-        // includes the bits of SIMPLE (1) and DROPDOWN (2), a DropDownList combo also reports
-        // those two styles.
+        // Each style flag is tested with a mask over the whole constant, except the type (Simple,
+        // DropDown, DropDownList), which is an enumerated value in the low two bits and is
+        // compared as a whole.
         AddProperty("Style Auto HScroll", true, ((comboStyle & CBS_AUTOHSCROLL) == CBS_AUTOHSCROLL));
         AddProperty("Style Disable No Scroll", true, ((comboStyle & CBS_DISABLENOSCROLL) == CBS_DISABLENOSCROLL));
-        AddProperty("Style DropDown", true, ((comboStyle & CBS_DROPDOWN) == CBS_DROPDOWN));
+        AddProperty("Style DropDown", true, ((comboStyle & CBS_DROPDOWNLIST) == CBS_DROPDOWN));
         AddProperty("Style DropDownList", true, ((comboStyle & CBS_DROPDOWNLIST) == CBS_DROPDOWNLIST));
         AddProperty("Style Has Strings", true, ((comboStyle & CBS_HASSTRINGS) == CBS_HASSTRINGS));
         AddProperty("Style Lowercase", true, ((comboStyle & CBS_LOWERCASE) == CBS_LOWERCASE));
@@ -184,7 +184,7 @@ namespace Capture.WinForms11
         AddProperty("Style Oem Convert", true, ((comboStyle & CBS_OEMCONVERT) == CBS_OEMCONVERT));
         AddProperty("Style Owner Draw Fixed", true, ((comboStyle & CBS_OWNERDRAWFIXED) == CBS_OWNERDRAWFIXED));
         AddProperty("Style Owner Draw Variable", true, ((comboStyle & CBS_OWNERDRAWVARIABLE) == CBS_OWNERDRAWVARIABLE));
-        AddProperty("Style Simple", true, ((comboStyle & CBS_SIMPLE) == CBS_SIMPLE));
+        AddProperty("Style Simple", true, ((comboStyle & CBS_DROPDOWNLIST) == CBS_SIMPLE));
         AddProperty("Style Sort", true, ((comboStyle & CBS_SORT) == CBS_SORT));
         AddProperty("Style Uppercase", true, ((comboStyle & CBS_UPPERCASE) == CBS_UPPERCASE));
         AddProperty ("EditBox Rectangle", false, comboEditBoxRect);
