@@ -238,10 +238,9 @@ namespace Capture.WinForms11
         /// </summary>
         private DateTime MergeDateTime(DateTime date, DateTime time)
         {
-            // The components are read in the Gregorian calendar but rebuilt with the current
-            // culture's calendar. Under a non-Gregorian culture the two can differ, and invalid
-            // component combinations throw.
-            DateTime mergedDateTime = new DateTime(date.Year, date.Month, date.Day, time.Hour, time.Minute, time.Second, time.Millisecond, System.Globalization.CultureInfo.CurrentCulture.Calendar);
+            // The components are read in the Gregorian calendar and rebuilt in the Gregorian
+            // calendar, so the current culture's calendar does not affect the result.
+            DateTime mergedDateTime = new DateTime(date.Year, date.Month, date.Day, time.Hour, time.Minute, time.Second, time.Millisecond);
             return mergedDateTime;
         }
 
