@@ -389,6 +389,11 @@ namespace Capture.WinForms11
           // With no row given, the search starts at the current row, not at row 0.
           restrictedStartRow = lastRow;
           restrictedEndRow = gridDataTable.Rows.Count - 1;
+          System.Data.DataView gridView = grid.DataSource as System.Data.DataView;
+          if (gridView != null)
+          {
+            restrictedEndRow = gridView.Count - 1;
+          }
         }
         int restrictedStartCol = resolvedCol;
         int restrictedEndCol = resolvedCol;
