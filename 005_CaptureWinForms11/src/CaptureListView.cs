@@ -256,7 +256,7 @@ namespace Capture.WinForms11
 				if(listView.Columns != null)
 					columnCount			= listView.Columns.Count;
 				bool hasHeader			= (listView.HeaderStyle != ColumnHeaderStyle.None);
-				// Never incremented, so "Number of Visible Items" is always reported as 0.
+				// Counts the rows whose rectangle overlaps the client area.
 				int visibleItemCount	= 0;
 
 				// Show_CheckBox styles
@@ -343,11 +343,12 @@ namespace Capture.WinForms11
 					    // A row is visible when its rectangle overlaps any part of the client
 					    // area, including partly.
 					    bool visible	        = itemRectangle.IntersectsWith(clientAreaRectangle);
+						if(visible)
+							visibleItemCount++;
 						bool hasBeenAdded       = false;
 						Rectangle checkBoxRec   = Rectangle.Empty;
-                        // Each row's enabled flag is the list view's Visible value, not the
-                        // Enabled value.
-                        bool enabled            = listView.Visible;
+                        // Each row's enabled flag is the list view's Enabled value.
+                        bool enabled            = listView.Enabled;
 						string searchPath       = string.Empty;
 
                         ArrayList subItemTextList = new ArrayList();
