@@ -75,7 +75,7 @@ namespace Capture.WinForms11
 						if(NativeUtils.TabCtrlGetItemRect(tabControl.Handle, i, ref tabRectangle))
 						{
 							tabRectangle	= tabControl.RectangleToScreen(tabRectangle);
-							itemAreaRectangle	= Rectangle.Union(itemAreaRectangle, tabRectangle); 
+							itemAreaRectangle	= itemAreaRectangle.IsEmpty ? tabRectangle : Rectangle.Union(itemAreaRectangle, tabRectangle); 
 							CaptureTabItem tabItem = new CaptureTabItem(this.controlID,
 							                                            currentTabPage.Text,
 							                                            i,
