@@ -546,10 +546,10 @@ namespace Capture.WinForms11
                         false, false);
                     this.AddProperty("Text", false, this.text);
                     this.AddProperty("Checked", false, this.isChecked);
-                    // Tristate and Indeterminate are always recorded as false and true, whatever
+                    // Tristate and Indeterminate are always recorded as false, whatever
                     // the node's state.
                     this.AddProperty("Tristate", false, false);
-                    this.AddProperty("Indeterminate", false, true);
+                    this.AddProperty("Indeterminate", false, false);
                 }
                 return retVal;
             }
