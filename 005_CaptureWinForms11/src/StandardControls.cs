@@ -359,34 +359,34 @@ namespace Capture.WinForms11
             uint style = wh.Style;
 
             // The type values 0x0 to 0xB share the low four bits and are not separate flags, so
-            // this AND-compare test is loose: BS_AUTOCHECKBOX (3) sets the bits of both
-            // BS_DEFPUSHBUTTON (1) and BS_CHECKBOX (2), so all three read true for it, and values
-            // that are 0 (BS_PUSHBUTTON, BS_TEXT) always read true.
-            capturedControl.AddProperty("Style 3 State",       true, (style & BS_3STATE)           == BS_3STATE);
-            capturedControl.AddProperty("Style Auto 3 State",  true, (style & BS_AUTO3STATE)       == BS_AUTO3STATE);
-            capturedControl.AddProperty("Style Auto Check Box", true, (style & BS_AUTOCHECKBOX)    == BS_AUTOCHECKBOX);
-            capturedControl.AddProperty("Style Auto Radio Button", true, (style & BS_AUTORADIOBUTTON) == BS_AUTORADIOBUTTON);
-            capturedControl.AddProperty("Style Check Box",     true, (style & BS_CHECKBOX)         == BS_CHECKBOX);
-            capturedControl.AddProperty("Style Def Push Button",true, (style & BS_DEFPUSHBUTTON)   == BS_DEFPUSHBUTTON);
-            capturedControl.AddProperty("Style Group Box",     true, (style & BS_GROUPBOX)         == BS_GROUPBOX);
+            // they are compared against the bits under BS_TYPEMASK; exactly one of them reads true.
+            // Likewise the alignments are compared under BS_CENTER and BS_VCENTER, which hold both
+            // bits of the horizontal and of the vertical alignment.
+            capturedControl.AddProperty("Style 3 State",       true, (style & BS_TYPEMASK)         == BS_3STATE);
+            capturedControl.AddProperty("Style Auto 3 State",  true, (style & BS_TYPEMASK)         == BS_AUTO3STATE);
+            capturedControl.AddProperty("Style Auto Check Box", true, (style & BS_TYPEMASK)        == BS_AUTOCHECKBOX);
+            capturedControl.AddProperty("Style Auto Radio Button", true, (style & BS_TYPEMASK)     == BS_AUTORADIOBUTTON);
+            capturedControl.AddProperty("Style Check Box",     true, (style & BS_TYPEMASK)         == BS_CHECKBOX);
+            capturedControl.AddProperty("Style Def Push Button",true, (style & BS_TYPEMASK)        == BS_DEFPUSHBUTTON);
+            capturedControl.AddProperty("Style Group Box",     true, (style & BS_TYPEMASK)         == BS_GROUPBOX);
             capturedControl.AddProperty("Style Left Text",     true, (style & BS_LEFTTEXT)         == BS_LEFTTEXT);
-            capturedControl.AddProperty("Style Owner Draw",    true, (style & BS_OWNERDRAW)        == BS_OWNERDRAW);
-            capturedControl.AddProperty("Style Push Button",   true, (style & BS_PUSHBUTTON)       == BS_PUSHBUTTON);
-            capturedControl.AddProperty("Style Radio Button",  true, (style & BS_RADIOBUTTON)      == BS_RADIOBUTTON);
-            capturedControl.AddProperty("Style User Button",   true, (style & BS_USERBUTTON)       == BS_USERBUTTON);
+            capturedControl.AddProperty("Style Owner Draw",    true, (style & BS_TYPEMASK)         == BS_OWNERDRAW);
+            capturedControl.AddProperty("Style Push Button",   true, (style & BS_TYPEMASK)         == BS_PUSHBUTTON);
+            capturedControl.AddProperty("Style Radio Button",  true, (style & BS_TYPEMASK)         == BS_RADIOBUTTON);
+            capturedControl.AddProperty("Style User Button",   true, (style & BS_TYPEMASK)         == BS_USERBUTTON);
             capturedControl.AddProperty("Style Bitmap",        true, (style & BS_BITMAP)           == BS_BITMAP);
-            capturedControl.AddProperty("Style Bottom",        true, (style & BS_BOTTOM)           == BS_BOTTOM);
+            capturedControl.AddProperty("Style Bottom",        true, (style & BS_VCENTER)          == BS_BOTTOM);
             capturedControl.AddProperty("Style Center",        true, (style & BS_CENTER)           == BS_CENTER);
             capturedControl.AddProperty("Style Icon",          true, (style & BS_ICON)             == BS_ICON);
             capturedControl.AddProperty("Style Flat",          true, (style & BS_FLAT)             == BS_FLAT);
-            capturedControl.AddProperty("Style Left",          true, (style & BS_LEFT)             == BS_LEFT);
+            capturedControl.AddProperty("Style Left",          true, (style & BS_CENTER)           == BS_LEFT);
             capturedControl.AddProperty("Style Multi Line",    true, (style & BS_MULTILINE)        == BS_MULTILINE);
             capturedControl.AddProperty("Style Notify",        true, (style & BS_NOTIFY)           == BS_NOTIFY);
             capturedControl.AddProperty("Style Push Like",     true, (style & BS_PUSHLIKE)         == BS_PUSHLIKE);
-            capturedControl.AddProperty("Style Right",         true, (style & BS_RIGHT)            == BS_RIGHT);
+            capturedControl.AddProperty("Style Right",         true, (style & BS_CENTER)           == BS_RIGHT);
             capturedControl.AddProperty("Style Right Button",  true, (style & BS_RIGHTBUTTON)      == BS_RIGHTBUTTON);
-            capturedControl.AddProperty("Style Text",          true, (style & BS_TEXT)             == BS_TEXT);
-            capturedControl.AddProperty("Style Top",           true, (style & BS_TOP)              == BS_TOP);
+            capturedControl.AddProperty("Style Text",          true, (style & (BS_ICON | BS_BITMAP)) == BS_TEXT);
+            capturedControl.AddProperty("Style Top",           true, (style & BS_VCENTER)          == BS_TOP);
             capturedControl.AddProperty("Style VCenter",       true, (style & BS_VCENTER)          == BS_VCENTER);
         }
     }
