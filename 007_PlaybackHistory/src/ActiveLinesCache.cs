@@ -272,13 +272,15 @@ namespace PlaybackHistory
         {
             LinkedList<ScriptLineRunDetails> result = null;
             lock (cacheLock)
+            {
                 cache.TryGetValue(sessionId, out result);
 
-            if (result == null)
-                return null;
+                if (result == null)
+                    return null;
 
-            // A copy is returned so callers can read it without holding the lock.
-            return result.ToArray<ScriptLineRunDetails>();
+                // A copy is returned so callers can read it without holding the lock.
+                return result.ToArray<ScriptLineRunDetails>();
+            }
         }
 
         internal long[] GetPlaybackSessionsToMarkAsInactive(DateTime minDate)
