@@ -19,6 +19,7 @@ namespace PlaybackHistory.DataRemovalSchedule
 		{
 			fileWatcher = new FileSystemWatcher(Path.GetDirectoryName(filePath), Path.GetFileName(filePath));
 			fileWatcher.Changed += fileWatcher_Changed;
+			fileWatcher.Deleted += fileWatcher_Changed;
 			fileWatcher.EnableRaisingEvents = true;
 
 			timer.Elapsed += timer_Elapsed;
@@ -67,9 +68,9 @@ namespace PlaybackHistory.DataRemovalSchedule
 				// has advanced.
 				if (info.LastWriteTime > lastWriteTime)
 				{
-					LoadScheduledItemsFromDisk();
-
 					lastWriteTime = info.LastWriteTime;
+
+					LoadScheduledItemsFromDisk();
 				}
 			}
 			else
@@ -114,6 +115,7 @@ namespace PlaybackHistory.DataRemovalSchedule
 				}
 				catch (Exception)
 				{
+					lastWriteTime = DateTime.MinValue;
 				}
 			}
 		}
