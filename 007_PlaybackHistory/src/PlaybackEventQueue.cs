@@ -369,6 +369,10 @@ namespace PlaybackHistory
 													// Something went wrong, most likely a bad configuration.
 													// Either way, just stop trying
 												}
+												catch (Exception)
+												{
+													// Any other failure also stops sending.
+												}
 											}
 
 											// Set whether or not storing succeeded, so the final
@@ -421,6 +425,11 @@ namespace PlaybackHistory
 			// Blocks until the sending thread finishes its current pass, which can include a
 			// one-second sleep, so a batch already being stored completes before the pause takes
 			// hold. Pause() holds the activeEventQueues lock while waiting here.
+			if (!this.keepSendingEvent.WaitOne(0))
+			{
+				// Already paused.
+				return;
+			}
 			this.notSendingEvent.WaitOne();
 			this.keepSendingEvent.Reset();
 		}
