@@ -22,11 +22,11 @@ namespace PlaybackHistory.PlaybackSessionFilters
         {
             string naturalLanguage = date.ToString("MMM dd, yyyy");
 
-            // Days are compared on UTC calendar dates. Near midnight the local date and the UTC
-            // date can differ, so a local evening date may count as "today" or "yesterday" by UTC.
-            DateTime playbackSessionDateTime = date.ToUniversalTime().Date;
+            // Days are compared on local calendar dates, matching the local date passed in
+            // and the local day names shown to the user.
+            DateTime playbackSessionDateTime = date.Date;
 
-            TimeSpan timeDifference = DateTime.UtcNow.Date - playbackSessionDateTime;
+            TimeSpan timeDifference = DateTime.Now.Date - playbackSessionDateTime;
             double dayDifference = timeDifference.TotalDays;
 
             if (dayDifference == 0)
