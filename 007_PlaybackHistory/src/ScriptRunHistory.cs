@@ -145,7 +145,8 @@ namespace PlaybackHistory
                         callingScriptLineRun = CurrentStackFrame.CurrentScriptLineRun;
                     }
                 }
-                else if (DoesCallingScriptNameAndLineNumberMatch(callingScriptName, callingLineNumber.Value, CallingScript))
+                else if (CallingScript != null && CallingScript.CurrentStackFrame != null && CallingScript.CurrentStackFrame.CurrentScriptLineRun != null &&
+                         DoesCallingScriptNameAndLineNumberMatch(callingScriptName, callingLineNumber.Value, CallingScript))
                 {
                     //Calling script and called script are on different callstacks
                     callingScriptLineRun = CallingScript.CurrentStackFrame.CurrentScriptLineRun;
