@@ -55,14 +55,17 @@ namespace PlaybackHistory
         }
 
         /// <summary>
-        /// This takes no lock, so calling it from outside a block that holds cacheLock can leave
-        /// the dictionary and the list out of step. LinkedList.Remove searches the list, so the
+        /// This takes cacheLock, which is reentrant, so it can also be called from a block that
+        /// already holds it. LinkedList.Remove searches the list, so the
         /// cost grows with the number of entries.
         /// </summary>
         public void RemoveFromCache(TKey sessionId)
         {
-            cache.Remove(sessionId);
-            cacheIndex.Remove(sessionId);
+            lock (cacheLock)
+            {
+                cache.Remove(sessionId);
+                cacheIndex.Remove(sessionId);
+            }
         }
     }
 }
