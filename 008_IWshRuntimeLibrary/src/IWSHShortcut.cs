@@ -8,6 +8,7 @@ namespace IWshRuntimeLibrary
     /// </summary>
     [System.Runtime.InteropServices.ComImportAttribute()]
     [System.Runtime.InteropServices.GuidAttribute("F935DC23-1CF0-11D0-ADB9-00C04FD58A0B")]
+    [System.Runtime.InteropServices.InterfaceTypeAttribute(System.Runtime.InteropServices.ComInterfaceType.InterfaceIsIDispatch)]
     [System.Reflection.DefaultMemberAttribute("FullName")]
     public interface IWshShortcut
     {
