@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using PlaybackHistory;
 using PlaybackHistory.PlaybackSessionFilters;
 using Xunit;
@@ -73,6 +74,39 @@ namespace Tests
             using (PlaybackHistoryDatabase db = History.Open(folder))
             {
                 Assert.Equal(RunState.INACTIVE, db.GetPlaybackSessionSummaries(new SessionFilterCollection()).Single().RunState);
+            }
+        }
+        [Fact]
+        public void RecordsAScriptRunCalledFromOutsideTheSession()
+        {
+            using (PlaybackHistoryDatabase db = History.Open(History.NewFolder()))
+            {
+                PlaybackSessionHistory session = PlaybackSessionHistory.LogPlaybackSessionStarted(new History.Factory(db), "called",
+                    PlaybackSessionType.RUN, "tester", false, "Shop", "/projects/Shop.qawp", "host1", false, null, null, null);
+                session.LogScriptRunStarted("Main", 1);
+                ScriptRunHistory main = session.CurrentScriptRun;
+                main.PushStackFrame("Main", "Main", "Driver", 3, false);
+                Assert.Null(main.CurrentStackFrame.CallingScriptLineRun);
+                main.PopStackFrame(false);
+                main.Ended(false);
+                session.Ended();
+                History.WaitForQueues();
+            }
+        }
+
+        [Fact]
+        public void PausingAQueueCreatedPausedDoesNotBlock()
+        {
+            using (PlaybackHistoryDatabase db = History.Open(History.NewFolder()))
+            {
+                PlaybackEventQueue.Pause();
+                PlaybackSessionHistory session = PlaybackSessionHistory.LogPlaybackSessionStarted(new History.Factory(db), "paused",
+                    PlaybackSessionType.RUN, "tester", false, "Shop", "/projects/Shop.qawp", "host1", false, null, null, null);
+                Assert.True(Task.Run(() => PlaybackEventQueue.Pause()).Wait(TimeSpan.FromSeconds(10)));
+                PlaybackEventQueue.Resume();
+                session.Ended();
+                History.WaitForQueues();
+                Assert.Equal(RunState.SUCCEEDED, db.GetPlaybackSessionSummaries(new SessionFilterCollection()).Single().RunState);
             }
         }
     }
