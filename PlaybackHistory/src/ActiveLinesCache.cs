@@ -66,12 +66,12 @@ namespace PlaybackHistory
                 }
                 else
                 {
-                    ScriptLineRunDetails[] psArray = lastLinesCache.TryGetFromCache(sessionId);
-                    if (psArray != null)
+                    ScriptLineRunDetails[] lastLines = lastLinesCache.TryGetFromCache(sessionId);
+                    if (lastLines != null)
                     {
                         // The session moves out of the last-lines cache so it is never held in
                         // both caches at once.
-                        cache[sessionId] = new LinkedList<ScriptLineRunDetails>(psArray);
+                        cache[sessionId] = new LinkedList<ScriptLineRunDetails>(lastLines);
                         lastLinesCache.RemoveFromCache(sessionId);        // REMOVING IT FROM THE LAST LINES CACHE!!
                         AddLineToSortedCache(details, cache[sessionId]);
                     }

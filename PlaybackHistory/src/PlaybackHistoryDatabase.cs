@@ -1603,8 +1603,7 @@ namespace PlaybackHistory {
             //UTC/local time in the db, but sqlite doesn't, so we explicitly turn the timestamps from sqlite into UTC.
             if (columnValue != null) {
                 if (columnValue.Value.Kind == DateTimeKind.Unspecified) {
-                    DateTime tempValue = DateTime.SpecifyKind(columnValue.Value, DateTimeKind.Utc);
-                    columnValue = tempValue;
+                    columnValue = DateTime.SpecifyKind(columnValue.Value, DateTimeKind.Utc);
                 }
 
                 columnValue = columnValue.Value.ToUniversalTime();
@@ -1645,8 +1644,7 @@ namespace PlaybackHistory {
         /// undefined members.
         /// </summary>
         private static T GetEnumResult<T>(DbDataReader reader, string columnName) {
-            var columnValue = (T)Enum.Parse(typeof(T), reader[columnName].ToString());
-            return columnValue;
+            return (T)Enum.Parse(typeof(T), reader[columnName].ToString());
         }
         #endregion
 	
@@ -2126,8 +2124,7 @@ namespace PlaybackHistory {
         }
 
         private string GetCreationScriptFilePath() {
-            string scriptFilePath = Path.Combine(dbScriptsDirPath, FILENAME_CREATIONSCRIPT);
-            return scriptFilePath;
+            return Path.Combine(dbScriptsDirPath, FILENAME_CREATIONSCRIPT);
         }
 
         #endregion

@@ -59,11 +59,11 @@ namespace PlaybackHistory
 		{
 			ScriptLineRunMessageDetails scriptMessageFound = null;
 
-			foreach (ScriptLineRunMessageDetails scriptLine in this.messages)
+			foreach (ScriptLineRunMessageDetails message in this.messages)
 			{
-				if (scriptLine.ScriptLineRunMessageId == messageId)
+				if (message.ScriptLineRunMessageId == messageId)
 				{
-					scriptMessageFound = scriptLine;
+					scriptMessageFound = message;
 					break;
 				}
 			}

@@ -56,8 +56,7 @@ namespace PlaybackHistory
 
         /// <summary>
         /// Queue the Started event if neither it nor the Occurred event has been queued yet.
-        /// Needed while Looping,
-        /// as we want to force it to be Started, but may not have it queued yet.
+        /// Needed while Looping, as we want to force it to be Started, but may not have it queued yet.
         /// </summary>
         internal void MakeSureStartedEventIsSent()
         {

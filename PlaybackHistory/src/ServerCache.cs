@@ -56,8 +56,8 @@ namespace PlaybackHistory
 
         /// <summary>
         /// This takes cacheLock, which is reentrant, so it can also be called from a block that
-        /// already holds it. LinkedList.Remove searches the list, so the
-        /// cost grows with the number of entries.
+        /// already holds it. LinkedList.Remove searches the list, so the cost grows with the number
+        /// of entries.
         /// </summary>
         public void RemoveFromCache(TKey sessionId)
         {

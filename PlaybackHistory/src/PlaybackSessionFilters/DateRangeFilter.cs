@@ -105,9 +105,9 @@ namespace PlaybackHistory.PlaybackSessionFilters
                 }
                 // The bound is inclusive of one full extra day. For example, through Mar 5 00:00
                 // binds Mar 6 00:00, so a session starting exactly at Mar 6 00:00 also matches.
-                DateTime tempDate = ThroughDateUTC.Value.AddDays(1); // Move the end date up by one day, to include all session results for the end date filter
+                DateTime latestDate = ThroughDateUTC.Value.AddDays(1); // Move the end date up by one day, to include all session results for the end date filter
                 whereClauseFragment += tableAlias + ".START_TIME <= @latestDate ";
-                db.BindDateTimeParamToCommand(command , "@latestDate", tempDate);
+                db.BindDateTimeParamToCommand(command , "@latestDate", latestDate);
             }
 
             return whereClauseFragment;
