@@ -85,9 +85,7 @@ namespace Capture.DNET11
 
 		public bool IsSpecialDataAvailable()
 		{
-			bool isDataAvailable = (accParams.specialElement != IntPtr.Zero);
-
-			return isDataAvailable;
+			return accParams.specialElement != IntPtr.Zero;
 		}
 
 		public bool IsAccessibleElementAvailable()
@@ -176,16 +174,16 @@ namespace Capture.DNET11
 			{
 				// 512 is passed as the buffer size; the allocation is in bytes, so it holds 256
 				// UTF-16 characters including the terminator.
-				uint MaxCharCount = 2 * 256; // enough to hold null terminator 
+				uint bufferSizeInBytes = 2 * 256; // enough to hold null terminator 
 
-				IntPtr buf = Marshal.AllocHGlobal((int)MaxCharCount); 
+				IntPtr buf = Marshal.AllocHGlobal((int)bufferSizeInBytes); 
 				
 				if(buf != IntPtr.Zero)
 				{
 					try
 					{
 						// get value from callee
-						int nNumCharCopiee = GetControlInfoRootArchetype(ref accParams, buf, MaxCharCount); 
+						int nNumCharCopiee = GetControlInfoRootArchetype(ref accParams, buf, bufferSizeInBytes); 
 
 						if (nNumCharCopiee > 0) 
 						{

@@ -141,8 +141,7 @@ namespace Capture.DNET11
         public override string GetSubType()
         {
             // For example, a MENUBAR menu gives "MenuBarMenu".
-            string subType  = GetMenuTypeString() + "Menu";
-            return subType;
+            return GetMenuTypeString() + "Menu";
         }
 
 
@@ -227,18 +226,18 @@ namespace Capture.DNET11
                         // final items of the menu.
                         if (numTitleBarElements >= 3)
                         {
-                            CapturedMenuItem lastElement = (CapturedMenuItem)base.childControls[base.childControls.Count - 1];
-                            CapturedMenuItem secondElement = (CapturedMenuItem)base.childControls[base.childControls.Count - 2];
-                            CapturedMenuItem firstElement = (CapturedMenuItem)base.childControls[base.childControls.Count - 3];
+                            CapturedMenuItem closeItem = (CapturedMenuItem)base.childControls[base.childControls.Count - 1];
+                            CapturedMenuItem restoreItem = (CapturedMenuItem)base.childControls[base.childControls.Count - 2];
+                            CapturedMenuItem minimizeItem = (CapturedMenuItem)base.childControls[base.childControls.Count - 3];
                             isMDI = true;
                             hasMDIRestoreButton = true;
                             hasMDICloseButton = true;
-                            isMDIMinimizeButtonEnabled = firstElement.Enabled;
-                            isMDIRestoreButtonEnabled = secondElement.Enabled;
-                            isMDICloseButtonEnabled = lastElement.Enabled;
-                            mdiMinimizeButtonRectangle = firstElement.ItemRect;
-                            mdiRestoreButtonRectangle = secondElement.ItemRect;
-                            mdiCloseButtonRectangle = lastElement.ItemRect;
+                            isMDIMinimizeButtonEnabled = minimizeItem.Enabled;
+                            isMDIRestoreButtonEnabled = restoreItem.Enabled;
+                            isMDICloseButtonEnabled = closeItem.Enabled;
+                            mdiMinimizeButtonRectangle = minimizeItem.ItemRect;
+                            mdiRestoreButtonRectangle = restoreItem.ItemRect;
+                            mdiCloseButtonRectangle = closeItem.ItemRect;
 
                             // The three MDI buttons are removed from the child list so that only
                             // real menu entries stay as children. Their state is kept only in the

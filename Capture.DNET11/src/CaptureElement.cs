@@ -102,11 +102,11 @@ namespace Capture.DNET11
 			// If capElement is a direct child, its children take its exact place in the list,
 			// which keeps the sibling order. Otherwise they are added at the end through
 			// AddChildControl, so any override of that method still applies.
-			int destEnd = childControls.IndexOf(capElement);
-			if (destEnd >= 0 && destEnd < childControls.Count)
+			int capElementIndex = childControls.IndexOf(capElement);
+			if (capElementIndex >= 0 && capElementIndex < childControls.Count)
 			{
-				childControls.RemoveAt(destEnd);
-				childControls.InsertRange(destEnd, childrenToAdd);
+				childControls.RemoveAt(capElementIndex);
+				childControls.InsertRange(capElementIndex, childrenToAdd);
 			}
 			else
 			{
@@ -142,9 +142,7 @@ namespace Capture.DNET11
 		/// <returns>Capture error status code.</returns>
 		public virtual int PerformControlCommands(IntPtr captureConfigHandle)
 		{
-			int result = PerformDotNETInvocation(captureConfigHandle);
-
-			return result;
+			return PerformDotNETInvocation(captureConfigHandle);
 		}
 
 		/// <summary>
@@ -285,7 +283,7 @@ namespace Capture.DNET11
 						// The method is looked up by the runtime types of the parameters, and a
 						// null parameter is matched as System.Object. A method that declares a
 						// base type or an interface, or a non-object parameter passed as null,
-						// will not be found here, and the code returns -215.
+						// will not be found here, and the code returns ERROR_DNETCAPTURE_DNETINVOCATION_METHODNOTFOUND.
 						MethodInfo methodInfo = target.GetType().GetMethod(memberName, parameterTypes);
 						if (methodInfo != null)
 						{
@@ -308,7 +306,7 @@ namespace Capture.DNET11
 						else
 						{
 							// Invocation failure.
-							returnCode = -215;
+							returnCode = ErrorCodes.ERROR_DNETCAPTURE_DNETINVOCATION_METHODNOTFOUND;
 						}
 						// The group ends after the call is made, so the index stays on this entry.
 						// The caller's i++ then moves on to the command after it.
@@ -323,15 +321,13 @@ namespace Capture.DNET11
 							// Any parameters collected before this entry are used as indexer
 							// arguments. With no parameters, the array is empty and a plain
 							// property is read.
-							object result = property.GetValue(target, invocationParams.ToArray());
-
-							resultValue = result;
+							resultValue = property.GetValue(target, invocationParams.ToArray());
 							resultValueReturned = true;
 						}
 						else
 						{
 							// Property not found.
-							returnCode = -214;
+							returnCode = ErrorCodes.ERROR_DNETCAPTURE_DNETINVOCATION_PROPNOTFOUND;
 						}
 						break;
 					}
@@ -359,7 +355,7 @@ namespace Capture.DNET11
 							else
 							{
 								// Property not found.
-								returnCode = -214;
+								returnCode = ErrorCodes.ERROR_DNETCAPTURE_DNETINVOCATION_PROPNOTFOUND;
 							}
 						}
 						break;
@@ -374,9 +370,9 @@ namespace Capture.DNET11
 				CaptureConfiguration.SetLastCaptureError(captureConfigHandle, e);
 				// Any exception thrown by the reflection calls or by the member itself ends up
 				// here, including a null target or a non-ControlCommandInfo entry. The exception
-				// is stored with the configuration handle, and the code returns -213. A result
+				// is stored with the configuration handle, and the code returns ERROR_DNETCAPTURE_DNETINVOCATION_EXCEPTION. A result
 				// saved before the throw is still recorded below.
-				returnCode = -213;
+				returnCode = ErrorCodes.ERROR_DNETCAPTURE_DNETINVOCATION_EXCEPTION;
 			}
 
 			if (resultValueReturned)
@@ -864,9 +860,7 @@ namespace Capture.DNET11
 
 				// The lookup is an exact, case-sensitive match against every archetype that
 				// appears as an allowed child in the static table.
-				bool cachedResult = CaptureElement.itemArchetypes.ContainsKey(archetype);
-
-				return cachedResult;
+				return CaptureElement.itemArchetypes.ContainsKey(archetype);
 			}
 		}
 
@@ -879,9 +873,7 @@ namespace Capture.DNET11
 			{
 				string archetype = this.GetArchetype();
 
-				bool cachedResult = CaptureElement.itemsControlItemArchetypes.ContainsKey(archetype);
-
-				return cachedResult;
+				return CaptureElement.itemsControlItemArchetypes.ContainsKey(archetype);
 			}
 		}
 		#endregion
@@ -908,13 +900,13 @@ namespace Capture.DNET11
 				allowedItemArchetypes = empty;
 			}
 
-			Hashtable cachedResult = new Hashtable();
+			Hashtable allowedArchetypes = new Hashtable();
 			foreach(string itemArchetype in allowedItemArchetypes)
 			{
-				cachedResult[itemArchetype] = true;
+				allowedArchetypes[itemArchetype] = true;
 			}
 
-			return cachedResult;
+			return allowedArchetypes;
 		}
 
 		/// <summary>

@@ -91,9 +91,7 @@ namespace Capture.DNET11
 
 		public CaptureElement GetCaptureElementFromHWND(IntPtr windowHandle)
 		{
-			CaptureElement element = GetCaptureElement(GetControlTokenFromHandle(windowHandle));
-
-			return element;
+			return GetCaptureElement(GetControlTokenFromHandle(windowHandle));
 		}
 
 		public void RemoveCaptureElement(String controlToken)

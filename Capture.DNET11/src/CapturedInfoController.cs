@@ -28,7 +28,7 @@ namespace Capture.DNET11
 			bool isRect = false;
 			bool isTextList = false;
 			bool fullPropertyRequired = false;
-			bool propertyWritten = false;
+			bool writeComplexValue = false;
 
 			// Complex values bypass the type switch; when they need the full control they write
 			// the whole node and nothing more is written here.
@@ -45,7 +45,7 @@ namespace Capture.DNET11
 				{
 					// The complex value writes only its VALUE content, wrapped by the generic PROP
 					// framing below.
-					propertyWritten = true;
+					writeComplexValue = true;
 				}
 			}
 			else if(capturedProperty.PropertyValueType == CapturedProperty.ValueType.String)
@@ -112,7 +112,7 @@ namespace Capture.DNET11
 				XMLUtilWrapper.WriteValueNode(streamHandle, "<HIDDEN>", "</HIDDEN>", hiddenSetting);
 				XMLUtilWrapper.WriteValueNode(streamHandle, "<TYPE>", "</TYPE>", typeString);
 
-				if(propertyWritten)
+				if(writeComplexValue)
 				{
 					XMLUtilWrapper.WriteTag(streamHandle, "<VALUE>");
 					IComplexProperty complexProp = (IComplexProperty)capturedProperty.PropertyValue;

@@ -328,10 +328,8 @@ namespace Capture.DNET11
         /// <returns>The return code indicating whether the date value is valid or not.</returns>
         public int ParseSetDateArgs(ref System.DateTime date)
         {
-            // Minus 303 is returned unless the command is named SetDate and its value parses.
-            int returnVal = ParseSingleDateTimeArgument(-303, "SetDate", ref date);
-
-            return returnVal;
+            // ERROR_CCMD_SETDATE_ARGS is returned unless the command is named SetDate and its value parses.
+            return ParseSingleDateTimeArgument(ErrorCodes.ERROR_CCMD_SETDATE_ARGS, "SetDate", ref date);
         }
 
         /// <summary>
@@ -342,9 +340,9 @@ namespace Capture.DNET11
         /// <returns>The return code indicating whether the date values are valid or not.</returns>
         public int ParseSetDateRangeArgs(ref System.DateTime startDate, ref System.DateTime endDate)
         {
-            // Minus 306 is returned unless the command is SetDateRange with exactly two parsable
+            // ERROR_CCMD_SETDATERANGE_ARGS is returned unless the command is SetDateRange with exactly two parsable
             // entries, meaning an ARRAY value of STRING type.
-            int returnVal = -306;
+            int returnVal = ErrorCodes.ERROR_CCMD_SETDATERANGE_ARGS;
 
             if (Name == "SetDateRange" &&
                 Value != null &&
@@ -372,9 +370,7 @@ namespace Capture.DNET11
         /// <returns>The return code indicating whether the time value is valid or not.</returns>
         public int ParseSetTimeArgs(ref System.DateTime time)
         {
-            int returnVal = ParseSingleDateTimeArgument(-312, "SetTime", ref time);
-
-            return returnVal;
+            return ParseSingleDateTimeArgument(ErrorCodes.ERROR_CCMD_SETTIME_ARGS, "SetTime", ref time);
         }   
 
         /// <summary>
@@ -384,9 +380,7 @@ namespace Capture.DNET11
         /// <returns>The return code indicating whether the date and time value is valid or not.</returns>
         public int ParseSetDateTimeArgs(ref System.DateTime dateTime)
         {
-            int returnVal = ParseSingleDateTimeArgument(-309, "SetDateTime", ref dateTime);
-
-            return returnVal;
+            return ParseSingleDateTimeArgument(ErrorCodes.ERROR_CCMD_SETDATETIME_ARGS, "SetDateTime", ref dateTime);
         }
 
         private int ParseSingleDateTimeArgument(int badArgsErrorCode, string controlCommandName, ref System.DateTime dateTime)

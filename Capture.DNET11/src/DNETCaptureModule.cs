@@ -68,9 +68,9 @@ namespace Capture.DNET11
             {
                 // If one of the modules raises exception while determining whether the object is the control, assume it is not a control at all.
                 isNETControl = false;
-                // Minus 200 reports that the check itself failed, while the out value still says
+                // ERROR_DNETCAPTURE_ISNETCONTROL_EXCEPTION reports that the check itself failed, while the out value still says
                 // the window is not a .NET control.
-                returnVal = -200;
+                returnVal = ErrorCodes.ERROR_DNETCAPTURE_ISNETCONTROL_EXCEPTION;
             }
 
             return returnVal;
@@ -130,17 +130,17 @@ namespace Capture.DNET11
                     }
                     else
                     {
-                        // Minus 216 reports that creation returned success but gave no element.
-                        returnVal = -216;
+                        // ERROR_DNETCAPTURE_CAPTURENETCONTROL_NULLCONTROL reports that creation returned success but gave no element.
+                        returnVal = ErrorCodes.ERROR_DNETCAPTURE_CAPTURENETCONTROL_NULLCONTROL;
                     }
                 }
             }
             catch (Exception ex)
             {
                 // The exception is recorded against the configuration so the caller can read it
-                // after receiving minus 201.
+                // after receiving ERROR_DNETCAPTURE_CAPTURENETCONTROL_EXCEPTION.
                 CaptureConfiguration.SetLastCaptureError(captureConfigHandle, ex);
-                returnVal = -201;
+                returnVal = ErrorCodes.ERROR_DNETCAPTURE_CAPTURENETCONTROL_EXCEPTION;
             }
 
             return returnVal;
@@ -166,7 +166,7 @@ namespace Capture.DNET11
             }
             catch (Exception)
             {
-                returnVal = -203;
+                returnVal = ErrorCodes.ERROR_DNETCAPTURE_TRYSETSUBMENU_EXCEPTION;
             }
 
             return returnVal;
@@ -188,7 +188,7 @@ namespace Capture.DNET11
             }
             catch (Exception)
             {
-                returnVal = -217;
+                returnVal = ErrorCodes.ERROR_DNETCAPTURE_POSTPROCESSNETCONTROL_EXCEPTION;
             }
 
             return returnVal;
@@ -205,7 +205,7 @@ namespace Capture.DNET11
             }
             catch (Exception)
             {
-                returnVal = -207;
+                returnVal = ErrorCodes.ERROR_DNETCAPTURE_WRITECONTROLHTML_EXCEPTION;
             }
 
             return returnVal;
@@ -244,7 +244,7 @@ namespace Capture.DNET11
             }
             catch (Exception)
             {
-                returnVal = -202;
+                returnVal = ErrorCodes.ERROR_DNETCAPTURE_WRITENETCONTROL_EXCEPTION;
             }
 
             return returnVal;
@@ -261,7 +261,7 @@ namespace Capture.DNET11
             }
             catch (Exception)
             {
-                returnVal = -204;
+                returnVal = ErrorCodes.ERROR_DNETCAPTURE_DELETENETCONTROL_EXCEPTION;
             }
 
             return returnVal;
@@ -282,7 +282,7 @@ namespace Capture.DNET11
             }
             catch (Exception)
             {
-                returnVal = -205;
+                returnVal = ErrorCodes.ERROR_DNETCAPTURE_CLEANUPUNREF_EXCEPTION;
             }
 
             return returnVal;

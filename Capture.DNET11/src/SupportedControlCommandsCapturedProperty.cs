@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Capture.DNET11
 {
 	/// <summary>
-	/// Auto-generated class for control supported command properties
+	/// The "Supported Control Commands" property: the commands an element supports, written as a semicolon-delimited list.
 	/// </summary>
 	[ComVisible(false)] //not com-visible
 	public class SupportedControlCommandsCapturedProperty : CapturedProperty

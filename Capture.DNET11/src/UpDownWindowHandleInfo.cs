@@ -83,7 +83,7 @@ namespace Capture.DNET11
 		/// <summary>
 		/// Tests only the UDS_HORZ bit of Style. Any other style bits are ignored.
 		/// </summary>
-		public bool IsHorizontal { get { bool Horizontal = ((this.Style & UDS_HORZ) == UDS_HORZ); return Horizontal; } }
+		public bool IsHorizontal { get { return (this.Style & UDS_HORZ) == UDS_HORZ; } }
 		#endregion
 	}
 }

@@ -49,8 +49,7 @@ namespace Capture.DNET2
 
 		public override string GetSubType()
 		{
-			string subType = this.GetMenuTypeString() + "Menu";
-			return subType;
+			return this.GetMenuTypeString() + "Menu";
 		}
 
 		/// <summary>
@@ -67,12 +66,12 @@ namespace Capture.DNET2
 				this.containsFocus = false;
 				bool visible = false;
 				System.Drawing.Rectangle menuRect = System.Drawing.Rectangle.Empty;
-				bool menuFlag = false;
+				bool menuIsMDI = false;
 				IntPtr menuHandle = IntPtr.Zero;
 				// The Windows menu ID is passed here, so menu bar, system menu and context menu
 				// are each read from their own native menu; on failure the out values stay at
 				// their defaults and no items are captured.
-				bool menuBarOrMenuItemStats = NativeUtils.GetMenuBarOrMenuItemStats(base.windowHandleInfo.WindowHandle, CaptureWinAPIMenu.WindowsMenuIdFromMenuType(menuType), 0U, out menuRect, out menuFlag, out this.containsFocus, out menuHandle);
+				bool menuBarStatsRetrieved = NativeUtils.GetMenuBarOrMenuItemStats(base.windowHandleInfo.WindowHandle, CaptureWinAPIMenu.WindowsMenuIdFromMenuType(menuType), 0U, out menuRect, out menuIsMDI, out this.containsFocus, out menuHandle);
 				if (menuType == CaptureWinAPIMenu.MenuType.CONTEXT)
 				{
 					if (base.windowHandleInfo.IsVisible)
@@ -99,7 +98,7 @@ namespace Capture.DNET2
 				System.Drawing.Rectangle minimizeRect = System.Drawing.Rectangle.Empty;
 				System.Drawing.Rectangle restoreRect = System.Drawing.Rectangle.Empty;
 				System.Drawing.Rectangle closeRect = System.Drawing.Rectangle.Empty;
-				if (menuBarOrMenuItemStats)
+				if (menuBarStatsRetrieved)
 				{
 					int menuItemCount = NativeUtils.GetMenuItemCount(menuHandle);
 					// A negative count means the item count could not be read, so no items are

@@ -89,7 +89,7 @@ namespace Capture.DNET2
 						{
 							// ARRAY input is XML with TYPE, LENGTH and VALUE elements; the array
 							// is built only once both TYPE and LENGTH have been read.
-							bool bArray = false;
+							bool parsedArray = false;
 							object resultArray = null;
 							try
 							{
@@ -181,7 +181,7 @@ namespace Capture.DNET2
 										// to the raw string.
 										if (resultArray != null && valueIndex == length)
 										{
-											bArray = true;
+											parsedArray = true;
 										}
 										
 									}
@@ -198,10 +198,10 @@ namespace Capture.DNET2
 							{
 								// More values than LENGTH throws an index error, and bad numbers
 								// throw a format error; both end here and keep the raw string.
-								bArray = false;
+								parsedArray = false;
 							}
 
-							if (bArray == true)
+							if (parsedArray == true)
 							{
 								commandValue = resultArray;
 							}
@@ -235,8 +235,7 @@ namespace Capture.DNET2
 
 		public int ParseSetDateArgs(ref DateTime date)
 		{
-			int result = ParseSingleDateTimeArgument(-303, "SetDate", ref date);
-			return result;
+			return ParseSingleDateTimeArgument(-303, "SetDate", ref date);
 		}
 
 		/// <summary>
@@ -263,14 +262,12 @@ namespace Capture.DNET2
 
 		public int ParseSetTimeArgs(ref DateTime time)
 		{
-			int result = ParseSingleDateTimeArgument(-312, "SetTime", ref time);
-			return result;
+			return ParseSingleDateTimeArgument(-312, "SetTime", ref time);
 		}
 
 		public int ParseSetDateTimeArgs(ref DateTime dateTime)
 		{
-			int result = ParseSingleDateTimeArgument(-309, "SetDateTime", ref dateTime);
-			return result;
+			return ParseSingleDateTimeArgument(-309, "SetDateTime", ref dateTime);
 		}
 
 		/// <summary>

@@ -221,9 +221,9 @@ namespace Capture.DNET2
 			int result = 0;
 			try
 			{
-				ArrayList captureNewRefList = CaptureConfiguration.GetReferencedSymbols(captureConfigHandle);
+				ArrayList referencedSymbols = CaptureConfiguration.GetReferencedSymbols(captureConfigHandle);
 				// Captured items not in the configuration's referenced list are removed.
-				CapturedInfo.Instance.RemoveUnreferencedSymbols(captureNewRefList);
+				CapturedInfo.Instance.RemoveUnreferencedSymbols(referencedSymbols);
 			}
 			catch (Exception)
 			{

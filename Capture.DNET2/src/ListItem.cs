@@ -117,19 +117,19 @@ namespace Capture.DNET2
 
 			// Properties are written in the order of these calls, so reordering them changes the
 			// output.
-			CapturedInfoController stream = new CapturedInfoController();
-			stream.WriteCapturedPropertyToStream(streamHandle,subType);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemText);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemIndex);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemRect);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemRectClient);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemSelected);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemEnabled);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemVisible);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemFocused);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemTransient);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemVerticalScroll);
-			stream.WriteCapturedPropertyToStream(streamHandle,itemHorizontalScroll);
+			CapturedInfoController controller = new CapturedInfoController();
+			controller.WriteCapturedPropertyToStream(streamHandle,subType);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemText);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemIndex);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemRect);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemRectClient);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemSelected);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemEnabled);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemVisible);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemFocused);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemTransient);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemVerticalScroll);
+			controller.WriteCapturedPropertyToStream(streamHandle,itemHorizontalScroll);
 		}
 	}
 }

@@ -4,7 +4,7 @@ using System.Drawing;
 namespace Capture.DNET2
 {
 	/// <summary>
-	/// Auto-generated class for control type UpDownWindowHandleInfo
+	/// Window information for an up-down control: its button rectangles, range, value and radix.
 	/// </summary>	
 	[System.Runtime.InteropServices.ComVisible(false)] //not com-visible
 	public class UpDownWindowHandleInfo : WindowHandleInfo
@@ -106,8 +106,7 @@ namespace Capture.DNET2
 			get
 			{
 				// Masks the style so other style bits do not affect the result.
-				bool returnValue  = (this.Style & UDS_HORZ) == UDS_HORZ;
-				return returnValue;
+				return (this.Style & UDS_HORZ) == UDS_HORZ;
 			}
 		}
 	} // end of UpDownWindowHandleInfo class

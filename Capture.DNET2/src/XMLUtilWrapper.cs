@@ -15,10 +15,9 @@ namespace Capture.DNET2
 		/// </summary>
 		public static void WriteTag(IntPtr streamHandle, string tag)
 		{
-			// Despite the name, zero here means success.
-			int success = XMLUtil.WriteTag(streamHandle, tag);
+			int result = XMLUtil.WriteTag(streamHandle, tag);
 			
-			if (success != 0)
+			if (result != 0)
 			{
 				// The native result code is dropped here.
 				throw new XMLUtilException();						
@@ -30,9 +29,9 @@ namespace Capture.DNET2
 		/// </summary>
 		public static void WriteValueNode(IntPtr streamHandle, string beginTag, string endTag, string nodeText)
 		{
-			int success = XMLUtil.WriteValueNode(streamHandle, beginTag, endTag, nodeText);
+			int result = XMLUtil.WriteValueNode(streamHandle, beginTag, endTag, nodeText);
 			
-			if (success != 0)
+			if (result != 0)
 			{
 				throw new XMLUtilException();						
 			}
