@@ -136,11 +136,11 @@ namespace Capture.WPF3
         private int EnumWindows()
         {
             int result = 0;
-            // Same precondition as FindRootFrameworkElement, but here it is reported as error -935
+            // Same precondition as FindRootFrameworkElement, but here it is reported as error ERROR_WINAPICAPTURE_HWND_NOT_VISIBLE
             // instead of a null root.
             if (!this.windowHandleInfo.IsVisible || this.windowHandleInfo.WindowHandle == IntPtr.Zero)
             {
-                result = -935;
+                result = ErrorCodes.ERROR_WINAPICAPTURE_HWND_NOT_VISIBLE;
             }
             else
             {

@@ -46,9 +46,9 @@ namespace Capture.WPF3 {
 								invokeProvider.Invoke();
 								break;
 							} catch (Exception) {
-								// A failed invoke reports -327 to the caller in place of the zero
+								// A failed invoke reports ERROR_CCMD_CLICK_UNKNOWN to the caller in place of the zero
 								// from the base class.
-								returnCode = -327;
+								returnCode = ErrorCodes.ERROR_CCMD_CLICK_UNKNOWN;
 								break;
 							}
 						}

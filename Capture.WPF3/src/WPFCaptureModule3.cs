@@ -68,8 +68,7 @@ namespace Capture.WPF3
 		/// </summary>
 		protected virtual IWPFElementFactory CreateWPFElementFactory()
 		{
-			WPFElementFactory3 wpfElementFactory = new WPFElementFactory3();
-			return wpfElementFactory;
+			return new WPFElementFactory3();
 		}
 		#endregion
 	}

@@ -486,8 +486,8 @@ namespace Capture.WPF3
         {
             int rv = (int)CaptureReturnTypes.Success;
 
-            Rectangle itemRect = Rectangle.Empty;
-            Rectangle itemClientRect = Rectangle.Empty;
+            Rectangle listBoxRect = Rectangle.Empty;
+            Rectangle listBoxClientRect = Rectangle.Empty;
             bool isVisible = false;
 
             if (popupElement != null)
@@ -500,8 +500,8 @@ namespace Capture.WPF3
                     prop = popupElement.GetProperty("Screen Relative Rectangle");
                     if (prop != null && prop.PropertyValueType == CapturedProperty.ValueType.Rectangle)
                     {
-                        itemRect = (Rectangle)prop.PropertyValue;
-                        itemClientRect = itemRect;
+                        listBoxRect = (Rectangle)prop.PropertyValue;
+                        listBoxClientRect = listBoxRect;
                     }
 
                     popupElement.RemoveUnNecessaryNonComboboxChildren();
@@ -517,13 +517,13 @@ namespace Capture.WPF3
                             prop = elem.GetProperty("Screen Relative Rectangle");
                             if (prop != null && prop.PropertyValueType == CapturedProperty.ValueType.Rectangle)
                             {
-                                itemRect = (Rectangle)prop.PropertyValue;
+                                listBoxRect = (Rectangle)prop.PropertyValue;
                             }
 
                             prop = elem.GetProperty("Screen Relative Client Rectangle");
                             if (prop != null && prop.PropertyValueType == CapturedProperty.ValueType.Rectangle)
                             {
-                                itemClientRect = (Rectangle)prop.PropertyValue;
+                                listBoxClientRect = (Rectangle)prop.PropertyValue;
                             }
                             break;
                         }
@@ -532,8 +532,8 @@ namespace Capture.WPF3
             }
 
             AddProperty("ListBox Visible", false, isVisible);
-            AddProperty("ListBox Rectangle", false, itemRect);
-            AddProperty("ListBox Client Rectangle", false, itemClientRect);
+            AddProperty("ListBox Rectangle", false, listBoxRect);
+            AddProperty("ListBox Client Rectangle", false, listBoxClientRect);
 
             return rv;
         }

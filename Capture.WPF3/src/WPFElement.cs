@@ -253,11 +253,11 @@ namespace Capture.WPF3
                             "STRING");
 
 
-                        // A successful update is turned into -521, which ends the loop after the
+                        // A successful update is turned into CONTROL_COMMAND_PUBLISHED, which ends the loop after the
                         // first executed command and is what the caller receives.
                         if (returnValue == 0)
                         {
-                            returnValue = -521;
+                            returnValue = CaptureErrorCodes.CONTROL_COMMAND_PUBLISHED;
                         }
                     }
                 }
@@ -343,9 +343,7 @@ namespace Capture.WPF3
         /// <returns> Integer return code. </returns>
         public int FilterPostCollect()
         {
-            int iRetVal = DoPostCollectFiltering();
-            
-            return iRetVal;
+            return DoPostCollectFiltering();
         }
 
         protected virtual int DoPostCollectFiltering()
@@ -387,8 +385,7 @@ namespace Capture.WPF3
         {
             get
             {
-                bool hasChildControls = this.childControls.Count > 0;
-                return hasChildControls;
+                return this.childControls.Count > 0;
             }
         }
 
@@ -691,16 +688,16 @@ namespace Capture.WPF3
             CapturedProperty capturedProperty = this.GetProperty(capturedPropertyName);
             if (capturedProperty != null)
             {
-                string controlName = null;
-                object controlNameAsObject = capturedProperty.PropertyValue;
-                if (controlNameAsObject != null)
+                string propertyValueText = null;
+                object propertyValue = capturedProperty.PropertyValue;
+                if (propertyValue != null)
                 {
-                    controlName = controlNameAsObject.ToString();
+                    propertyValueText = propertyValue.ToString();
                 }
 
                 foreach (string possibleCapturedPropertyValue in possibleCapturedPropertyValues)
                 {
-                    if (string.Compare(possibleCapturedPropertyValue, controlName, false) == 0)
+                    if (string.Compare(possibleCapturedPropertyValue, propertyValueText, false) == 0)
                     {
                         hasCapturedPropertyValue = true;
 
@@ -801,7 +798,7 @@ namespace Capture.WPF3
                             WPFElementInfo scrollViewerElementInfo = new WPFElementInfo(
                               elementInfo.SnapshotGenerator, descendant as ScrollViewer, elementInfo.WindowFrameworkElement, elementInfo.WindowHandleInfo,
                               this.controlID + ":ScrollViewer",
-                              false /*isParentOfItemsHost*/);
+                              false /*forceCreation*/);
 
                             scrollViewer = new WPFScrollViewer(scrollViewerElementInfo);
                             int result = scrollViewer.CollectInformation(captureConfigHandle);
@@ -891,10 +888,7 @@ namespace Capture.WPF3
         //What a silly method, why can this not be automatic if all possible types are safe?
         private static System.Drawing.Point ConvertPoint(System.Windows.Point systemWindowsPoint)
         {
-            System.Drawing.Point returnPoint = new System.Drawing.Point((int)systemWindowsPoint.X, (int)systemWindowsPoint.Y);
-
-
-            return returnPoint;
+            return new System.Drawing.Point((int)systemWindowsPoint.X, (int)systemWindowsPoint.Y);
         }
 
         /// <summary>

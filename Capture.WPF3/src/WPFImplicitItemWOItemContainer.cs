@@ -62,10 +62,10 @@ namespace Capture.WPF3
 			base.AddBaseProperties(true, wpfChildElement.IsVisible(), wpfChildElement.IsFocused(), false, screenRelativeRect, screenRelativeRect, false, false);
 
 			string text = string.Empty;
-			rectProp = wpfChildElement.GetProperty("Text");
-			if (rectProp != null && rectProp.PropertyValueType == CapturedProperty.ValueType.TypeString)
+			CapturedProperty textProp = wpfChildElement.GetProperty("Text");
+			if (textProp != null && textProp.PropertyValueType == CapturedProperty.ValueType.TypeString)
 			{
-				text = rectProp.PropertyValue.ToString();
+				text = textProp.PropertyValue.ToString();
 			}
 			AddProperty("Text", false, text);
 

@@ -82,8 +82,7 @@ namespace Capture.WPF3
         protected virtual IList GetSelectedItems()
         {
             // System.Windows.Controls.ItemsControl doesn't support selected items but ListBox does
-            IList selectedItems = new List<object>();
-            return selectedItems;
+            return new List<object>();
         }
 
         protected virtual string GetItemArchetype()
@@ -203,13 +202,13 @@ namespace Capture.WPF3
                             GeneratorPosition position = generator.GeneratorPositionFromIndex(index);
 
                             // Correct the position if this is new item which is added. The generated item container might be located to the next position since we don't call generating of next or previous item containers nearby
-                            int index2 = position.Index;
+                            int insertionIndex = position.Index;
                             if (position.Offset != 0)
                             {
-                                index2++;
+                                insertionIndex++;
                             }
 
-                            AddItemContainersToVisualTreeOfVirtualPanel(virtualizingPanel, containerItem, index2);
+                            AddItemContainersToVisualTreeOfVirtualPanel(virtualizingPanel, containerItem, insertionIndex);
                         }
 
                         // The template must be applied before the element is captured, because the

@@ -10,8 +10,8 @@ namespace Capture.WPF3
     /// </summary>
     public class WPFListBox : WPFSelector
     {
-        private const int INVALID_ITEM_SELECTION = -325;
-        private const int INVALID_SCROLL_ITEM = -334;
+        private const int INVALID_ITEM_SELECTION = ErrorCodes.ERROR_CCMD_SELECT_ARGS;
+        private const int INVALID_SCROLL_ITEM = ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_ARGS;
 
         public WPFListBox(WPFElementInfo elementInfo) : base(elementInfo, "ListBox")
         {
@@ -178,8 +178,7 @@ namespace Capture.WPF3
         protected override bool IsMultiSelect()
         {
             System.Windows.Controls.ListBox msLB = ElementInfo.FrameworkElement as System.Windows.Controls.ListBox;
-            bool isMultiSelect = msLB.SelectionMode != System.Windows.Controls.SelectionMode.Single;
-            return isMultiSelect;
+            return msLB.SelectionMode != System.Windows.Controls.SelectionMode.Single;
         }
 
         protected override IList GetSelectedItems()
@@ -204,7 +203,7 @@ namespace Capture.WPF3
                 }
                 else
                 {
-                    (msLB.SelectedItems as System.Collections.IList).Clear();
+                    msLB.SelectedItems.Clear();
                 }
             }
             catch (Exception)

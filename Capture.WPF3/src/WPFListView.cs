@@ -71,7 +71,7 @@ namespace Capture.WPF3
                 {
                     // Without a GridView, the column count and header flag keep their earlier
                     // values; the defaults are 0 and false.
-                    numColumns = (listView.View as GridView).Columns.Count;
+                    numColumns = gridView.Columns.Count;
                     headerDisplayed = numColumns > 0;
                 }
 
@@ -179,7 +179,7 @@ namespace Capture.WPF3
                             pathTokens.Add(wpfItem.ListViewItemText);
                         }
 
-                        #region D: Determine if the item is a match
+                        #region Determine if the item is a match
 
                         if (searchTokens.Count == 0)
                         {

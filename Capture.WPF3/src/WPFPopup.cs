@@ -62,15 +62,15 @@ namespace Capture.WPF3
 				Popup wpfPopup = elementInfo.FrameworkElement.Parent as Popup;
 				if (wpfPopup != null)
 				{
-					FrameworkElement wpfElement = wpfPopup.TemplatedParent as FrameworkElement;
-					if (wpfElement != null)
+					FrameworkElement templatedParent = wpfPopup.TemplatedParent as FrameworkElement;
+					if (templatedParent != null)
 					{
 						// The owner is looked up in the HWND that hosts the templated parent,
 						// since the popup has its own source.
-						HwndSource hwndSource = PresentationSource.FromDependencyObject(wpfElement) as HwndSource;
+						HwndSource hwndSource = PresentationSource.FromDependencyObject(templatedParent) as HwndSource;
 						if (hwndSource != null && hwndSource.Handle != IntPtr.Zero)
 						{
-							WPFElement ownerWPFElement = SnapshotGenerator.WpfElementFromFrameworkElementInHwnd(wpfElement, hwndSource.Handle);
+							WPFElement ownerWPFElement = SnapshotGenerator.WpfElementFromFrameworkElementInHwnd(templatedParent, hwndSource.Handle);
 							IPopupOwner popupOwner = ownerWPFElement as IPopupOwner;
 							if (popupOwner != null)
 							{

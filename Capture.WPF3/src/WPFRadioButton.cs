@@ -48,8 +48,8 @@ namespace Capture.WPF3 {
 							}
 							break;
 						} catch (Exception) {
-							// An exception while setting the state reports -327 in place of zero.
-							returnCode = -327;
+							// An exception while setting the state reports ERROR_CCMD_CLICK_UNKNOWN in place of zero.
+							returnCode = ErrorCodes.ERROR_CCMD_CLICK_UNKNOWN;
 							break;
 						}
 					}

@@ -41,14 +41,14 @@ namespace Capture.WPF3 {
 				// otherwise, the Header is the empty string
 				string selectedtItemText = string.Empty;
 				if ((tabControl.SelectedItem is TabItem) && ((tabControl.SelectedItem as TabItem).HasHeader)) {
-					object item = (tabControl.SelectedItem as TabItem).Header;
-					if (item != null) {
-						if (item is FrameworkElement) {
+					object header = (tabControl.SelectedItem as TabItem).Header;
+					if (header != null) {
+						if (header is FrameworkElement) {
 							// If the object is a framework element, then extract its text
-							selectedtItemText = CalculateTextOfFrameworkElement(item as FrameworkElement);
+							selectedtItemText = CalculateTextOfFrameworkElement(header as FrameworkElement);
 						} else {
 							// otherwise, just use the stringized value of the item
-							selectedtItemText = item.ToString();
+							selectedtItemText = header.ToString();
 						}
 					}
 				}
@@ -79,14 +79,14 @@ namespace Capture.WPF3 {
 					foreach (ControlCommandInfo commandInfo in arrayCommands) {
 						if (commandInfo.Name == "Select") {
 							// An int value selects by position and a string by header text; any
-							// other value, including none, fails with -325.
+							// other value, including none, fails with ERROR_CCMD_SELECT_ARGS.
 							if (commandValue is int) {
 								int indexValue = (int)commandValue;
 								returnCode = SelectTabItemByIndex(captureConfigHandle, commandInfo, indexValue);
 							} else if (commandValue is string) {
 								returnCode = SelectTabItemByText(captureConfigHandle, commandInfo, commandValue.ToString());
 							} else {
-								returnCode = -325;
+								returnCode = ErrorCodes.ERROR_CCMD_SELECT_ARGS;
 							}
 							// Only the first "Select" is performed; later commands in the list are
 							// ignored.
@@ -153,13 +153,13 @@ namespace Capture.WPF3 {
 			}
 			// If virtualized items were generated, undo that now
 			WPFItemsControl.RemoveNonVirtualizedGeneratedItemContainers(virtualizedItems, tabControl);
-			// A capture error and a missing match both end as -325, so the capture error code is
+			// A capture error and a missing match both end as ERROR_CCMD_SELECT_ARGS, so the capture error code is
 			// replaced.
 			if (returnCode == Constants.CAPTUREERR_OK && itemIndexFound != -1) {
 				// Go to index position
 				returnCode = SelectTabItemByIndex(captureConfigHandle, commandInfo, itemIndexFound);
 			} else {
-				returnCode = -325;
+				returnCode = ErrorCodes.ERROR_CCMD_SELECT_ARGS;
 			}
 			return returnCode;
 		}
@@ -175,22 +175,22 @@ namespace Capture.WPF3 {
 			int returnCode = Constants.CAPTUREERR_OK;
 			try {
 				TabControl tabControl = this.ElementInfo.FrameworkElement as TabControl;
-				// An index outside the range of items fails with -325 and leaves the selection
+				// An index outside the range of items fails with ERROR_CCMD_SELECT_ARGS and leaves the selection
 				// unchanged.
 				if (indexToSelect >= 0 && indexToSelect < tabControl.Items.Count) {
 					tabControl.SelectedIndex = indexToSelect;
 					// Indicate that the command was already performed
 					CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, "NoOp", "Select", "STRING");
-					// Success returns -521, not zero, after the command has been rewritten to
+					// Success returns CONTROL_COMMAND_PUBLISHED, not zero, after the command has been rewritten to
 					// "NoOp".
-					returnCode = -521;
+					returnCode = CaptureErrorCodes.CONTROL_COMMAND_PUBLISHED;
 				} else {
 					// Can't select item
-					returnCode = -325;
+					returnCode = ErrorCodes.ERROR_CCMD_SELECT_ARGS;
 				}
 			} catch (Exception) {
-				// An exception while selecting reports -326.
-				returnCode = -326;
+				// An exception while selecting reports ERROR_CCMD_SELECT_UNKNOWN.
+				returnCode = ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 			}
 			return returnCode;
 		}

@@ -28,21 +28,19 @@ namespace Capture.WPF3
 
                 TabControl parent = FindFirstVisualAncestorOfType<TabControl>(tabItem);
 
-                // This local hides the itemIndex field; the value reaches the field only through
-                // the Index setter.
-                int itemIndex = -1;
+                int foundIndex = -1;
                 if (parent != null)
                 {
                     // When Items holds data objects rather than TabItems, IndexOf fails, so the
                     // generator maps the container back to its index. Both return -1 if the tab is
                     // not found.
-                    itemIndex = parent.Items.IndexOf(tabItem);
-                    if(itemIndex == -1)
+                    foundIndex = parent.Items.IndexOf(tabItem);
+                    if(foundIndex == -1)
                     {
-                        itemIndex = parent.ItemContainerGenerator.IndexFromContainer(tabItem);
+                        foundIndex = parent.ItemContainerGenerator.IndexFromContainer(tabItem);
                     }
                 }
-                Index = itemIndex;
+                Index = foundIndex;
 
                 AddProperty("Selected", false, tabItem.IsSelected);
             }

@@ -111,7 +111,7 @@ namespace Capture.WPF3
                         // This function will update the command info with a return value.
                         result = this.SelectTreeItemByPath(captureConfigHandle, commandInfo, pathsToSelect);
                         // Select succeeds only when exactly one "Text" path was gathered before
-                        // it; zero or several paths give -325.
+                        // it; zero or several paths give ERROR_CCMD_SELECT_ARGS.
                         break;
                     }
                     else if (commandInfo.Name == "Expand")
@@ -238,15 +238,15 @@ namespace Capture.WPF3
                 splittedItemPath.RemoveAt(splittedItemPath.Count - 1);
                 if ((result = ExpandTreeItem(captureConfigHandle, commandInfo, splittedItemPath)) != 0)
                 {
-                    // Expand errors are mapped to scroll-into-view errors: -331 (expand threw)
-                    // becomes -335, and -330 (part of the path not found) becomes -334.
-                    if (result == -331)
+                    // Expand errors are mapped to scroll-into-view errors: ERROR_CCMD_EXPAND_UNKNOWN (expand threw)
+                    // becomes ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN, and ERROR_CCMD_EXPAND_ARGS (part of the path not found) becomes ERROR_CCMD_SCROLLINTOVIEW_ARGS.
+                    if (result == ErrorCodes.ERROR_CCMD_EXPAND_UNKNOWN)
                     {
-                        result = -335;
+                        result = ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN;
                     }
-                    else if (result == -330)
+                    else if (result == ErrorCodes.ERROR_CCMD_EXPAND_ARGS)
                     {
-                        result = -334;
+                        result = ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_ARGS;
                     }
                 }
             }
@@ -284,13 +284,13 @@ namespace Capture.WPF3
                         }
                         catch (Exception)
                         {
-                            result = -335;
+                            result = ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN;
                         }
                     }
                     else
                     {
                         // The tree item could not be found after the expansion of its path.
-                        result = -334;
+                        result = ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_ARGS;
                     }
                 }
             }
@@ -332,22 +332,22 @@ namespace Capture.WPF3
                     }
                     catch (Exception)
                     {
-                        result = -326;
+                        result = ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
                     }
                 }
-                else if (result == -335)
+                else if (result == ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN)
                 {
-                    result = -326;
+                    result = ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
                 }
-                else if (result == -334)
+                else if (result == ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_ARGS)
                 {
-                    result = -325;
+                    result = ErrorCodes.ERROR_CCMD_SELECT_ARGS;
                 }
             }
             else
             {
                 // Tree item with that path could not be found in the control.
-                result = -325;
+                result = ErrorCodes.ERROR_CCMD_SELECT_ARGS;
             }
 
             if (result == 0)
@@ -412,13 +412,13 @@ namespace Capture.WPF3
                         }
                         catch (Exception)
                         {
-                            result = -333;
+                            result = ErrorCodes.ERROR_CCMD_COLLAPSE_UNKNOWN;
                         }
                     }
                     else
                     {
                         // The tree item to collapse is not available.
-                        result = -332;
+                        result = ErrorCodes.ERROR_CCMD_COLLAPSE_ARGS;
                     }
                 }
             }
@@ -480,7 +480,7 @@ namespace Capture.WPF3
                                 }
                                 catch (Exception)
                                 {
-                                    result = -331;
+                                    result = ErrorCodes.ERROR_CCMD_EXPAND_UNKNOWN;
                                 }
 
                                 // The sub-items are collected only after the expansion, because
@@ -494,14 +494,14 @@ namespace Capture.WPF3
 
                             if (result == 0 && (i + 1) < splittedItemPath.Count)
                             {
-                                // A null result here makes the next pass set -330.
+                                // A null result here makes the next pass set ERROR_CCMD_EXPAND_ARGS.
                                 wpfTreeViewItem = wpfTreeViewItem.GetChildWithText(splittedItemPath[i + 1]);
                             }
                         }
                         else // wpfTreeViewItem == null
                         {
                             // The item for the other part of the path could not be found in the control.
-                            result = -330;
+                            result = ErrorCodes.ERROR_CCMD_EXPAND_ARGS;
                         }
                     }
 
@@ -528,7 +528,7 @@ namespace Capture.WPF3
             else
             {
                 // Path for the expand control command could not be found.
-                result = -330;
+                result = ErrorCodes.ERROR_CCMD_EXPAND_ARGS;
             }
 
             return result;

@@ -88,7 +88,7 @@ namespace Capture.WPF3
                         // This is an embedded browser, do what we can
                         if(isBrowserHosted || isPopup)
                         {
-                            WindowHandleInfo browserWindowHandle = elementInfo.WindowHandleInfo as WindowHandleInfo;
+                            WindowHandleInfo browserWindowHandle = elementInfo.WindowHandleInfo;
                             NativeUtils.GetWindowPlacementState(browserWindowHandle.WindowHandle, ref maximized, ref minimized, ref restored);
                             canResize = browserWindowHandle.CanResize;
                             if(isBrowserHosted)
@@ -188,7 +188,7 @@ namespace Capture.WPF3
                         }
 
                         // collect system menu child
-                        WindowHandleInfo whi = elementInfo.WindowHandleInfo as WindowHandleInfo;
+                        WindowHandleInfo whi = elementInfo.WindowHandleInfo;
                         if(captureErrorCode == CaptureErrorCodes.NO_ERROR && NativeUtils.HasNativeSystemMenu(whi.WindowHandle))
                         { 
                             // The system menu must run its commands and collect information
