@@ -126,9 +126,7 @@ namespace Capture.WinForms11
 
         // Add combobox items
         int topOfItem = comboListClientRect.Top - invisibleItemsHeight;
-        // Despite its name, this sums the heights of all items, not only the visible ones, and
-        // serves as the scroll range.
-        int visibleItemsHeight = 0;
+        int totalItemsHeight = 0;
 
         // Get the item heights directly from the ComboBox.
         for (int childIndex = 0; childIndex < comboBox.Items.Count; childIndex++ )
@@ -144,12 +142,12 @@ namespace Capture.WinForms11
           this.AddChildControl(childItem);
           
           topOfItem += itemHeight;
-          visibleItemsHeight += itemHeight;
+          totalItemsHeight += itemHeight;
         }
 
         // Add VScrollBar properties.
         bool comboListVScrollBarVisible = comboListVisible &&
-          visibleItemsHeight > comboListClientRect.Height && comboListClientRect.Width < comboListRect.Width;
+          totalItemsHeight > comboListClientRect.Height && comboListClientRect.Width < comboListRect.Width;
 
         if(comboListVScrollBarVisible)
         {
@@ -162,7 +160,7 @@ namespace Capture.WinForms11
           if (vertSBRect.Width >= 3 && vertSBRect.Height >= 3 )
           {
             this.VerticalScrollBar.SetPropertiesFromState (comboListVScrollBarVisible,
-              comboListVScrollBarVisible, vertSBRect, 0, visibleItemsHeight, comboListClientRect.Height,
+              comboListVScrollBarVisible, vertSBRect, 0, totalItemsHeight, comboListClientRect.Height,
               invisibleItemsHeight, comboListClientRect.Height);
           }
         }

@@ -134,8 +134,8 @@ namespace Capture.WinForms11
       }
       else if (dataSource is System.Data.DataViewManager)
       {
-        System.Data.DataViewManager dataView = (System.Data.DataViewManager) dataSource;
-        System.Data.DataSet myDataSet = dataView.DataSet;
+        System.Data.DataViewManager dataViewManager = (System.Data.DataViewManager) dataSource;
+        System.Data.DataSet myDataSet = dataViewManager.DataSet;
         if (grid.DataMember != null)
         {
           string memberName = grid.DataMember.ToString ();
@@ -214,7 +214,7 @@ namespace Capture.WinForms11
             CaptureConfiguration.UpdateControlCommand (captureConfigHandle, curCommand, "NoOp", "DeselectAll", "STRING");
             // DeselectAll ends command processing; any commands after it are skipped and -521 is
             // returned.
-            toRet = -521;
+            toRet = ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
             break;
           }
           else if (name == "Find")
@@ -274,19 +274,18 @@ namespace Capture.WinForms11
               int dcol = resultCell.ColumnNumber;
 
               CaptureDataGridCell cdgCell = null;
-              string parentID = this.GenerateControlID (drow, dcol);
-              if (!this.usedMap.ContainsKey (parentID))
+              string cellID = this.GenerateControlID (drow, dcol);
+              if (!this.usedMap.ContainsKey (cellID))
               {
                 // add a new element in the child map
-                string newElementID = this.GenerateControlID (drow, dcol);
-                cdgCell = new CaptureDataGridCell (newElementID);
+                cdgCell = new CaptureDataGridCell (cellID);
                 cdgCell.CollectInformation (resultCell, grid);
                 this.childControls.Add (cdgCell);
-                this.usedMap.Add (parentID, cdgCell);
+                this.usedMap.Add (cellID, cdgCell);
               }
               else
               {
-                cdgCell = (CaptureDataGridCell) this.usedMap[parentID];
+                cdgCell = (CaptureDataGridCell) this.usedMap[cellID];
               }
 
               // mark the find result in the child
@@ -370,7 +369,7 @@ namespace Capture.WinForms11
     /// text without regard to case. The result stays (-1,-1) when nothing matches or the grid is
     /// unbound.
     /// </summary>
-    private void FindCell (System.Windows.Forms.DataGrid grid, int lastRow, string restrictedText, int resolvedCol, int resolvedRow, ref int selRowIndex, ref int selColIndex)
+    private void FindCell (System.Windows.Forms.DataGrid grid, int currentRow, string restrictedText, int resolvedCol, int resolvedRow, ref int selRowIndex, ref int selColIndex)
     {
         selRowIndex = -1;
         selColIndex = -1;
@@ -387,7 +386,7 @@ namespace Capture.WinForms11
         if (restrictedStartRow == -1)
         {
           // With no row given, the search starts at the current row, not at row 0.
-          restrictedStartRow = lastRow;
+          restrictedStartRow = currentRow;
           restrictedEndRow = gridDataTable.Rows.Count - 1;
           System.Data.DataView gridView = grid.DataSource as System.Data.DataView;
           if (gridView != null)
@@ -522,8 +521,8 @@ namespace Capture.WinForms11
       {
           this.AddProperty ("VisibleLeftColumn", true, leftCol);
           this.AddProperty ("VisibleRightColumn", true, rightCol);
-          string headerControl = string.Format("{0}:ch{1}", controlID, curCol);
-          CaptureDataGridHeaderItem cdghi = new CaptureDataGridHeaderItem (headerControl);
+          string headerControlID = string.Format("{0}:ch{1}", controlID, curCol);
+          CaptureDataGridHeaderItem cdghi = new CaptureDataGridHeaderItem (headerControlID);
           System.Windows.Forms.DataGridCell colCell = new System.Windows.Forms.DataGridCell (topHeaderRow, curCol);
           cdghi.CollectInformation (colCell, grid);
           this.childControls.Add (cdghi);
@@ -535,8 +534,8 @@ namespace Capture.WinForms11
       // if we're drawing the left headers
       if (grid.RowHeadersVisible)
       {
-        string headerControl = string.Format ("{0}:rh{1}", controlID, curCell.RowNumber);
-        CaptureDataGridLeftHeaderItem cdglhi = new CaptureDataGridLeftHeaderItem (headerControl);
+        string headerControlID = string.Format ("{0}:rh{1}", controlID, curCell.RowNumber);
+        CaptureDataGridLeftHeaderItem cdglhi = new CaptureDataGridLeftHeaderItem (headerControlID);
         cdglhi.CollectInformation (curCell, grid);
         leftHeaders.Add (cdglhi);
       }
@@ -548,8 +547,7 @@ namespace Capture.WinForms11
     /// </summary>
     protected string GenerateControlID (int row, int column)
     {
-      string toRet = string.Format ("{0}:{1}-{2}", controlID, row, column);
-      return toRet;
+      return string.Format ("{0}:{1}-{2}", controlID, row, column);
     }
   }
 }
@@ -586,8 +584,7 @@ namespace Capture.WinForms11
       }
       
       System.Windows.Forms.DataGrid.HitTestInfo hitTest = parentControl.HitTest (new Point (gridLeft, gridTop));
-      int row = hitTest.Row;
-      return row;
+      return hitTest.Row;
     }
 
     public void CollectInformation (System.Windows.Forms.DataGridCell curCell, System.Windows.Forms.DataGrid parentControl)
@@ -714,8 +711,7 @@ namespace Capture.WinForms11
       }
       else
       {
-        bool cellBoolean = (bool) cellValue;
-        checkedFlag = cellBoolean;
+        checkedFlag = (bool) cellValue;
       }
 
       checkBox.AddBaseProperties (true, true, cellSelected, false, cellRect, cellRect, false, false);

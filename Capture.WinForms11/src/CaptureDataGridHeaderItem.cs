@@ -33,7 +33,7 @@ namespace Capture.WinForms11
     public void CollectInformation (System.Windows.Forms.DataGridCell curCell, System.Windows.Forms.DataGrid parentControl)
     {
       // determine global properties
-      bool requiresActivation = parentControl.ColumnHeadersVisible;
+      bool headersVisible = parentControl.ColumnHeadersVisible;
       bool showing =  false;
 
       // grab the cell header
@@ -55,22 +55,22 @@ namespace Capture.WinForms11
       {
         if (parentControl.VisibleColumnCount > 0 && parentControl.VisibleRowCount > 0)
         {
-          Rectangle cd = parentControl.GetCellBounds (curCell);
+          Rectangle cellBounds = parentControl.GetCellBounds (curCell);
           // The header height is taken as equal to the cell height; with a caption shown, the
           // header sits one cell height plus 5 pixels down.
-          int captionHeight = cd.Height;
-          int captionTop = 0;
+          int headerHeight = cellBounds.Height;
+          int headerTop = 0;
           if (parentControl.CaptionVisible)
           {
-            captionTop += cd.Height + HEADERBORDERHEIGHT;
+            headerTop += cellBounds.Height + HEADERBORDERHEIGHT;
           }
-          headerRect = new Rectangle (cd.X, captionTop, cd.Width, captionHeight);
+          headerRect = new Rectangle (cellBounds.X, headerTop, cellBounds.Width, headerHeight);
           headerRect = parentControl.RectangleToScreen (headerRect);
         }
       }
       catch (System.IndexOutOfRangeException ) {} 
 
-      this.AddBaseProperties (true, requiresActivation, false, false, headerRect, headerRect, false, false);
+      this.AddBaseProperties (true, headersVisible, false, false, headerRect, headerRect, false, false);
       this.AddProperty ("Column Index", false, curCell.ColumnNumber);
       this.AddProperty ("Index", false, curCell.ColumnNumber);
       this.AddProperty ("Is Showing", true, showing);

@@ -168,8 +168,7 @@ namespace Capture.WinForms11
         {
             // The components are read in the Gregorian calendar and rebuilt in the Gregorian
             // calendar, so the current culture's calendar does not affect the result.
-            DateTime mergedDateTime = new DateTime(date.Year, date.Month, date.Day, time.Hour, time.Minute, time.Second, time.Millisecond);
-            return mergedDateTime;
+            return new DateTime(date.Year, date.Month, date.Day, time.Hour, time.Minute, time.Second, time.Millisecond);
         }
 
         private int SetDateTime(DateTimePicker dateTimePicker, DateTime dateTime, int rangeErrorCode, int unknownErrorCode)

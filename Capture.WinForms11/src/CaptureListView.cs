@@ -170,11 +170,11 @@ namespace Capture.WinForms11
                             // -521 is returned once the command has been acted on and rewritten;
                             // -334 means the target was not found. Either way the loop stops after
                             // the first ScrollIntoView.
-                            nRetVal = -521;
+                            nRetVal = ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
                         } 
                         else 
                         {
-                            nRetVal = -334;
+                            nRetVal = ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_ARGS;
                         }
                         break;
                     }
@@ -339,13 +339,13 @@ namespace Capture.WinForms11
 
                         bool focused            = (j == focusedIndex);
                         bool selected           = item.Selected;
-                        bool clicked            = false;
+                        bool isChecked          = false;
 					    // A row is visible when its rectangle overlaps any part of the client
 					    // area, including partly.
 					    bool visible	        = itemRectangle.IntersectsWith(clientAreaRectangle);
 						if(visible)
 							visibleItemCount++;
-						bool hasBeenAdded       = false;
+						bool requested          = false;
 						Rectangle checkBoxRec   = Rectangle.Empty;
                         // Each row's enabled flag is the list view's Enabled value.
                         bool enabled            = listView.Enabled;
@@ -356,7 +356,7 @@ namespace Capture.WinForms11
 						// Get checkedState	
                         if(showCheck == true)
 						{
-							clicked = item.Checked;
+							isChecked = item.Checked;
 
 #region Determine Check Box Rectangle
 						    switch(listView.View)
@@ -431,35 +431,35 @@ namespace Capture.WinForms11
                         // maybe the first and last rows.
                         if(requestedIndices.ContainsKey(j))
                         {
-                            hasBeenAdded = true;
+                            requested = true;
                         }
 
-                        if(!hasBeenAdded)
+                        if(!requested)
                         {
                             foreach(string requestedText in requestedTexts.Keys)
                             {
                                 if(string.Compare(requestedText, itemText, true) == 0)
                                 {
-                                    hasBeenAdded = true;
+                                    requested = true;
                                     break;
                                 }
                             }
                         }
 
-                        if(!hasBeenAdded)
+                        if(!requested)
                         {
                             foreach(SearchPath requestedSearchPath in this.requestedSearchPaths.Keys)
                             {
                                 if(requestedSearchPath.MatchesItem(itemText, subItemTextList))
                                 {
                                     searchPath = requestedSearchPath.PathString;
-                                    hasBeenAdded = true;
+                                    requested = true;
                                     break;
                                 }
                             }
                         }
 
-                        if(hasBeenAdded || focused || selected || visible)
+                        if(requested || focused || selected || visible)
                         {
 							CaptureListViewItem captureItem = new CaptureListViewItem(this.ControlID,
 																				      item.Text,
@@ -470,10 +470,10 @@ namespace Capture.WinForms11
 							                                                          focused,
 							                                                          selected,
 							                                                          enabled,
-							                                                          hasBeenAdded,
+							                                                          requested,
 							                                                          visible,
 							                                                          checkBoxRec,
-							                                                          clicked,
+							                                                          isChecked,
 											                                          searchPath,
 											                                          subItemTextList);
 						
@@ -623,17 +623,17 @@ namespace Capture.WinForms11
                 if(this.Depth == 1)
                 {
                     string itemEscaped = this.EscapedTextFromRawText(itemText);
-                    bool matchesFirstSubitem = string.Compare(itemEscaped, this.PathString, true) == 0;
+                    bool matchesItemText = string.Compare(itemEscaped, this.PathString, true) == 0;
 
-                    bool matchesSubItems = false;
+                    bool matchesFirstSubItem = false;
 
                     if(subItemsText.Count > 0)
                     {
                         string subItemEscaped = this.EscapedTextFromRawText((string)subItemsText[0]);
-                        matchesSubItems = string.Compare(subItemEscaped, this.PathString, true) == 0;
+                        matchesFirstSubItem = string.Compare(subItemEscaped, this.PathString, true) == 0;
                     }
 
-                    ret = matchesFirstSubitem || matchesSubItems;
+                    ret = matchesItemText || matchesFirstSubItem;
                 }
                 else if(this.Depth > 1 && this.Depth <= subItemsText.Count)
                 {
@@ -649,8 +649,6 @@ namespace Capture.WinForms11
 
             private string GetPathStringToDepth(ArrayList subItemsText)
             {
-                string ret = string.Empty;
-
                 // since this is extremely ugly and we only want to do this once per item,
                 // we convert the workings from System.String to System.Text.StringBuilder,
                 // to avoid the overhead for each string operation.
@@ -667,10 +665,7 @@ namespace Capture.WinForms11
                     }
                 }
 
-                // set result
-                ret = buildRet.ToString();
-
-                return ret;
+                return buildRet.ToString();
             }
 
             // This helper method takes a raw string that's supposed to be part of a search path

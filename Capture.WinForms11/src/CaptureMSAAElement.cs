@@ -118,7 +118,7 @@ namespace Capture.WinForms11
                                     // A successful default action leaves rc at -324, not SUCCESS,
                                     // so commandProcessed stays false and the loop stops on this
                                     // code without marking the command NoOp.
-                                    rc = -324;
+                                    rc = ErrorCodes.ERROR_CCMD_MSAADEFACTION_NOSNAPSHOT;
                                 }
                                 catch (COMException comEx)
                                 {
@@ -126,22 +126,22 @@ namespace Capture.WinForms11
                                     // a null accessible object or a non-COM exception gives -323.
                                     if (comEx.ErrorCode == E_NOTIMPL || comEx.ErrorCode == DISP_E_MEMBERNOTFOUND)
                                     {
-                                        rc = -322;
+                                        rc = ErrorCodes.ERROR_CCMD_MSAADEFACTION_NOTIMPL;
                                     }
                                     else
                                     {
-                                        rc = -323;
+                                        rc = ErrorCodes.ERROR_CCMD_MSAADEFACTION_UNKNOWN;
                                     }
                                 }
                             }
                             else
                             {
-                                rc = -323;
+                                rc = ErrorCodes.ERROR_CCMD_MSAADEFACTION_UNKNOWN;
                             }
                         }
                         catch (Exception)
                         {
-                            rc = -323;
+                            rc = ErrorCodes.ERROR_CCMD_MSAADEFACTION_UNKNOWN;
                         }
                         finally
                         {
@@ -178,7 +178,7 @@ namespace Capture.WinForms11
                                             // If the set took no effect, rc becomes -318;
                                             // otherwise rc stays SUCCESS and the command is marked
                                             // NoOp below.
-                                            rc = -318;
+                                            rc = ErrorCodes.ERROR_CCMD_MSAASETNAME_NOCHANGE;
                                         }
                                     }
                                 }
@@ -186,22 +186,22 @@ namespace Capture.WinForms11
                                 {
                                     if (comEx.ErrorCode == E_NOTIMPL || comEx.ErrorCode == DISP_E_MEMBERNOTFOUND)
                                     {
-                                        rc = -316;
+                                        rc = ErrorCodes.ERROR_CCMD_MSAASETNAME_NOTIMPL;
                                     }
                                     else
                                     {
-                                        rc = -317;
+                                        rc = ErrorCodes.ERROR_CCMD_MSAASETNAME_UNKNOWN;
                                     }
                                 }
                             }
                             else
                             {
-                                rc = -317;
+                                rc = ErrorCodes.ERROR_CCMD_MSAASETNAME_UNKNOWN;
                             }
                         }
                         catch (Exception)
                         {
-                            rc = -317;
+                            rc = ErrorCodes.ERROR_CCMD_MSAASETNAME_UNKNOWN;
                         }
                         finally
                         {
@@ -232,7 +232,7 @@ namespace Capture.WinForms11
                                         //    the value.
                                         if (String.Compare(accValue, newAccValue, true) == 0)
                                         {
-                                            rc = -321;
+                                            rc = ErrorCodes.ERROR_CCMD_MSAASETVALUE_NOCHANGE;
                                         }
                                     }
                                 }
@@ -240,22 +240,22 @@ namespace Capture.WinForms11
                                 {
                                     if (comEx.ErrorCode == E_NOTIMPL || comEx.ErrorCode == DISP_E_MEMBERNOTFOUND)
                                     {
-                                        rc = -319;
+                                        rc = ErrorCodes.ERROR_CCMD_MSAASETVALUE_NOTIMPL;
                                     }
                                     else
                                     {
-                                        rc = -320;
+                                        rc = ErrorCodes.ERROR_CCMD_MSAASETVALUE_UNKNOWN;
                                     }
                                 }
                             }
                             else
                             {
-                                rc = -320;
+                                rc = ErrorCodes.ERROR_CCMD_MSAASETVALUE_UNKNOWN;
                             }
                         }
                         catch (Exception)
                         {
-                            rc = -320;
+                            rc = ErrorCodes.ERROR_CCMD_MSAASETVALUE_UNKNOWN;
                         }
                         finally
                         {
@@ -269,7 +269,7 @@ namespace Capture.WinForms11
                     if (commandProcessed)
                     {
                         CaptureConfiguration.UpdateControlCommand(captureConfigHandle, controlCommand, "NoOp", controlCommand.Name, "STRING");
-                        rc = -521;
+                        rc = ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
                     }
 
                     if (rc != Errors.SUCCESS)

@@ -103,7 +103,7 @@ namespace Capture.WinForms11
 					// A command that took effect is rewritten to NoOp so it does not run again,
 					// and -521 stops the loop. Any other non-zero code also stops it.
 					CaptureConfiguration.UpdateControlCommand(captureConfigHandle, cci, "NoOp", cci.Name, "STRING");
-					rc = -521;
+					rc = ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
 				}
 				if (rc != CaptureApi.kNoCaptureAgentError)
 				{
@@ -127,11 +127,11 @@ namespace Capture.WinForms11
 			catch (System.ArgumentOutOfRangeException)
 			{
 				// The date is set outside the minimum or maximum allowable dates
-				nRetVal = -301;
+				nRetVal = ErrorCodes.ERROR_CCMD_SETDATE_RANGE;
 			}
 			catch (System.Exception)
 			{
-				nRetVal = -302;
+				nRetVal = ErrorCodes.ERROR_CCMD_SETDATE_UNKNOWN;
 			}
 			return nRetVal;
 		}
@@ -151,11 +151,11 @@ namespace Capture.WinForms11
 			catch (System.ArgumentOutOfRangeException)
 			{
 				// At least one of the dates was set outside the min and max dates
-				nRetVal = -304;
+				nRetVal = ErrorCodes.ERROR_CCMD_SETDATERANGE_RANGE;
 			}
 			catch (System.Exception)
 			{
-				nRetVal = -305;
+				nRetVal = ErrorCodes.ERROR_CCMD_SETDATERANGE_UNKNOWN;
 			}
 			return nRetVal;
 		}

@@ -50,16 +50,16 @@ namespace Capture.WinForms11
                 this.archetype = "Window";
             }
 
-            WindowHandleInfo hwnd = new WindowHandleInfo(windowHandle);
+            WindowHandleInfo handleInfo = new WindowHandleInfo(windowHandle);
 
-            base.AddProperty("Window Class", false, hwnd.WindowClassName);
+            base.AddProperty("Window Class", false, handleInfo.WindowClassName);
             base.AddBaseProperties(
-                    hwnd.Enabled, 
-                    hwnd.IsVisible,
-                    hwnd.HasFocus,
+                    handleInfo.Enabled, 
+                    handleInfo.IsVisible,
+                    handleInfo.HasFocus,
                     true, // checkpoint
-                    hwnd.ScreenRelativeCoordinates,
-                    hwnd.ScreenRelativeClientCoordinates,
+                    handleInfo.ScreenRelativeCoordinates,
+                    handleInfo.ScreenRelativeClientCoordinates,
                     false, // isTransparent not determined
                     false); // mask present not determined
         }

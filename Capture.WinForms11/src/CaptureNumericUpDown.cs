@@ -59,15 +59,15 @@ namespace Capture.WinForms11
             }
             catch (ArgumentNullException)
             {
-                nRetVal = -315;
+                nRetVal = Capture.DNET11.ErrorCodes.ERROR_CCMD_SETVALUE_ARGS;
             }
             catch (FormatException)
             {
-                nRetVal = -315;
+                nRetVal = Capture.DNET11.ErrorCodes.ERROR_CCMD_SETVALUE_ARGS;
             }
             catch (OverflowException)
             {
-                nRetVal = -315;
+                nRetVal = Capture.DNET11.ErrorCodes.ERROR_CCMD_SETVALUE_ARGS;
             }
             if (nRetVal == Capture.DNET11.CaptureApi.kNoCaptureAgentError)
             {
@@ -78,11 +78,11 @@ namespace Capture.WinForms11
                 }
                 catch (ArgumentOutOfRangeException)
                 {
-                    nRetVal = -313;
+                    nRetVal = Capture.DNET11.ErrorCodes.ERROR_CCMD_SETVALUE_RANGE;
                 }
                 catch (Exception)
                 {
-                    nRetVal = -314;
+                    nRetVal = Capture.DNET11.ErrorCodes.ERROR_CCMD_SETVALUE_UNKNOWN;
                 }
             }
             return nRetVal;

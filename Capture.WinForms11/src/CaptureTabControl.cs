@@ -56,7 +56,7 @@ namespace Capture.WinForms11
 				    selectedText = tabPage.Text;
                 }
 
-				bool hasFocus			= false;
+				bool clickThrough		= false;
 				string searchPath		= "Tab List" ;
 
 				Rectangle itemAreaRectangle = Rectangle.Empty;
@@ -127,7 +127,7 @@ namespace Capture.WinForms11
 
                 this.AddProperty("Selected Index", false, selectedIndex);
                 this.AddProperty("Text", false, selectedText);
-				this.AddProperty("Click Through", true, hasFocus);
+				this.AddProperty("Click Through", true, clickThrough);
 				// Fixed search path used for every tab item.
 				this.AddProperty("UseFabricatedAsProperty", true, searchPath);
                 this.AddProperty("Item Area Rectangle", false, itemAreaRectangle);
@@ -156,9 +156,7 @@ namespace Capture.WinForms11
         /// </summary>
         private Rectangle TrimItemAreaRectangle(Rectangle itemAreaRectangle, bool isHorizontal, Rectangle upDownControlRectangle)
         {
-            Rectangle resultRectangle = itemAreaRectangle ;
             Rectangle testRectangle = Rectangle.Empty ;
-            Rectangle testRectangle2 = Rectangle.Empty ;
             if(isHorizontal == true)
             {
                 testRectangle = Rectangle.FromLTRB(itemAreaRectangle.Left, // left
@@ -199,8 +197,7 @@ namespace Capture.WinForms11
                     testRectangle = itemAreaRectangle ;
                 }
             }
-            resultRectangle = testRectangle ;
-            return resultRectangle ;
+            return testRectangle ;
         }
     }
 }

@@ -151,10 +151,10 @@ namespace Capture.WinForms11
                             Rectangle dropDownButtonRect = screenRect;
                             dropDownButtonRect.Width -= 13;
                             // The child id is this button's id with ":button" appended.
-                            CaptureElement captureMenuItemDownArrow = new CaptureElement(base.ControlID + ":button", "PushButton");
-                            captureMenuItemDownArrow.AddBaseProperties(enabled, visible, false, false, dropDownButtonRect, dropDownButtonRect, false, false);
-                            captureMenuItemDownArrow.AddProperty("Text", false, toolBarButtonText);
-                            this.AddChildControl(captureMenuItemDownArrow);
+                            CaptureElement pushButtonPart = new CaptureElement(base.ControlID + ":button", "PushButton");
+                            pushButtonPart.AddBaseProperties(enabled, visible, false, false, dropDownButtonRect, dropDownButtonRect, false, false);
+                            pushButtonPart.AddProperty("Text", false, toolBarButtonText);
+                            this.AddChildControl(pushButtonPart);
                         }
                         if (tbButton.DropDownMenu != null)
                         {

@@ -90,15 +90,15 @@ namespace Capture.WinForms11
                             {
                                 // All parse failures share the code -315 and leave the slider
                                 // untouched.
-                                retVal = -315; // Invalid
+                                retVal = ErrorCodes.ERROR_CCMD_SETVALUE_ARGS; // Invalid
                             }
                             catch (FormatException)
                             {
-                                retVal = -315; // Wrong format
+                                retVal = ErrorCodes.ERROR_CCMD_SETVALUE_ARGS; // Wrong format
                             }
                             catch (OverflowException)
                             {
-                                retVal = -315; // Number out of range
+                                retVal = ErrorCodes.ERROR_CCMD_SETVALUE_ARGS; // Number out of range
                             }
 
                             // Exit out if there was an issue with the SetValue value.
@@ -119,19 +119,19 @@ namespace Capture.WinForms11
                                 // A successful set also returns the nonzero code -521, so
                                 // CollectInformation does not run for this slider when the caller
                                 // stops on nonzero.
-                                retVal = -521;
+                                retVal = ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
                                 // Only the first "SetValue" command is handled; any later ones are
                                 // ignored.
                                 break;
                             }
                             catch (ArgumentException)
                             {
-                                retVal = -313;
+                                retVal = ErrorCodes.ERROR_CCMD_SETVALUE_RANGE;
                                 break;
                             }
                             catch (Exception)
                             {
-                                retVal = -314;
+                                retVal = ErrorCodes.ERROR_CCMD_SETVALUE_UNKNOWN;
                                 break;
                             }
                         }

@@ -123,7 +123,7 @@ namespace Capture.WinForms11
                     // The native rectangle is preferred; without a top node or a rectangle the
                     // control bounds with one item height stand in for the first row.
                     if ((topMostNode != null) &&
-                        NativeUtils.TreeViewGetItemRect((IntPtr)treeView.Handle, topMostNode.Handle, false, ref topNodeLineRectangle))
+                        NativeUtils.TreeViewGetItemRect(treeView.Handle, topMostNode.Handle, false, ref topNodeLineRectangle))
                     {
                         topNodeLineRectangle = treeView.RectangleToScreen(topNodeLineRectangle);
                     }
@@ -244,11 +244,11 @@ namespace Capture.WinForms11
             Rectangle textRectangle = Rectangle.Empty;
             // Rows with a native rectangle set the running top to their bottom, so a later row
             // without one continues just below it.
-            if (NativeUtils.TreeViewGetItemRect((IntPtr)(state.TreeView.Handle),
+            if (NativeUtils.TreeViewGetItemRect(state.TreeView.Handle,
                 treeNode.Handle, false, ref lineRectangle))
             {
                 lineRectangle = state.TreeView.RectangleToScreen(lineRectangle);
-                if (NativeUtils.TreeViewGetItemRect((IntPtr)(state.TreeView.Handle),
+                if (NativeUtils.TreeViewGetItemRect(state.TreeView.Handle,
                     treeNode.Handle, true, ref textRectangle))
                 {
                     textRectangle = state.TreeView.RectangleToScreen(textRectangle);

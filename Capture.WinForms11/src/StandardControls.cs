@@ -68,33 +68,32 @@ namespace Capture.WinForms11
                 bool focused = control.Focused;
 
                 Control parentControl = control.Parent;
-                Rectangle parentRelativeScrRect = control.Bounds;
+                Rectangle screenRect = control.Bounds;
                 // Bounds are relative to the parent, so they are moved to screen coordinates
                 // through the parent; a control without a parent that is not top-level uses the
                 // window's screen rectangle instead.
                 if (parentControl != null)
                 {
-                    parentRelativeScrRect = parentControl.RectangleToScreen(parentRelativeScrRect);
+                    screenRect = parentControl.RectangleToScreen(screenRect);
                 }
                 else
                 {
                     if (!wh.IsTopLevel)
                     {
-                        parentRelativeScrRect = wh.ScreenRelativeCoordinates;
+                        screenRect = wh.ScreenRelativeCoordinates;
                     }
                 }
                 Rectangle clientScreenRectangle = control.RectangleToScreen(control.ClientRectangle);
 
-                AddBaseProperties(enabled, visible, focused, false, parentRelativeScrRect, clientScreenRectangle, false, false);
+                AddBaseProperties(enabled, visible, focused, false, screenRect, clientScreenRectangle, false, false);
 
-                // Call WindowsElement's standard Scroll Bar wrappers
+                // Call NativeUtils' standard Scroll Bar helpers
                 NativeUtils.HorizontalScrollBarSetProperties(HorizontalScrollBar, wh);
                 NativeUtils.VerticalScrollBarSetProperties(VerticalScrollBar, wh);
 
                 // Assign AddScrollBarProperties
                 AddUpdateScrollBarProperties();
 
-                string ctrlName = control.Name;
                 string netClassName = control.GetType().FullName;
 
                 // Assign GENERIC properties
@@ -172,7 +171,7 @@ namespace Capture.WinForms11
                         {
                             // Tell the caller that the command object's name was marked as a noop so subsequent Control classes do not process the same
                             //   control command, twice (like System.Windows.Forms.Control 'Focus').
-                            rc = -521;
+                            rc = ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
                         }
                     }
 
@@ -288,7 +287,7 @@ namespace Capture.WinForms11
             {
                 // Any failure outside the per-property handling makes the whole filter capture
                 // return -206.
-                rc = -206;
+                rc = ErrorCodes.ERROR_DNETCAPTURE_SPYCONFIGPROPS_EXCEPTION;
             }
 
             return rc;
@@ -529,10 +528,10 @@ namespace Capture.WinForms11
             // match other captured rectangles.
             itemRect = listBox.RectangleToScreen(itemRect);
 
-            CaptureListBoxItem staticControl = new CaptureListBoxItem(curControlID, itemString, itemIndex,
+            CaptureListBoxItem listBoxItem = new CaptureListBoxItem(curControlID, itemString, itemIndex,
                 itemRect, isSelected, canBeSelected, true);
 
-            return staticControl;
+            return listBoxItem;
         }
     }
 
@@ -577,8 +576,6 @@ namespace Capture.WinForms11
             {
                 CheckedListBox checkedListBox = (CheckedListBox) control;
 
-                bool isCheckOnClick = checkedListBox.CheckOnClick;
-                
                 AddProperty("Check On Click", false, checkedListBox.CheckOnClick);
             }
 

@@ -16,9 +16,9 @@ namespace Capture.WinForms11
             this.dllPath = dllPath;
         }
 
-        #region Public methods for the IModuleCapture Interface
+        #region Public methods for the ICaptureModule Interface
         // ------------------
-        // Public methods for the IModuleCapture Interface
+        // Public methods for the ICaptureModule Interface
         // ------------------
 
         public virtual bool IsNETControl(IntPtr windowHandle)
@@ -34,7 +34,7 @@ namespace Capture.WinForms11
             if (windowHandleInfo.IsWPFWindowHandle == false)
             {
                 // Test to see that the Control that was passed in is an appropriate
-                // CWinFormsControlInfo instance.
+                // WinFormsControlInfo instance.
                 Control control = Control.FromChildHandle(windowHandle);
                 // FromChildHandle may return an ancestor for a child window; the handle compare
                 // accepts only the control owning this exact window.
