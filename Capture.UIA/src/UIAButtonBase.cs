@@ -20,15 +20,15 @@ namespace Capture.UIA
         /// Error codes that are returned directly as command results; IgnoreAllAfter marks success
         /// and ends command processing.
         /// </summary>
-        private const int UIAControlCommandUnsupported = -327;
-        private const int UIAControlCommandSetUnsupported = -328;
-        private const int UIAControlCommandClearUnsupported = -329;
-        private const int IgnoreAllAfter = -521;
+        private const int UIAControlCommandUnsupported = DNET11.ErrorCodes.ERROR_CCMD_CLICK_UNKNOWN;
+        private const int UIAControlCommandSetUnsupported = DNET11.ErrorCodes.ERROR_CCMD_SET_UNKNOWN;
+        private const int UIAControlCommandClearUnsupported = DNET11.ErrorCodes.ERROR_CCMD_CLEAR_UNKNOWN;
+        private const int IgnoreAllAfter = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
 
         /// <summary>
         /// This creates the basic button element details for the derived button types.
         /// </summary>
-        /// <param name="elementInfo">This is information about the element the UIADNetCaptureModuleWrapper
+        /// <param name="elementInfo">This is information about the element the UIASnapshotGenerator
         ///   class gathered about this object.</param>
         /// <param name="archetype">This is the concrete archetype that represents this element in the user
         ///   view.</param>

@@ -98,14 +98,14 @@ namespace Capture.UIA
                 // No real bounds are read, so the minimum and maximum are the full DateTime range.
                 string minDate = DateTime.MinValue.ToShortDateString();
                 string maxDate = DateTime.MaxValue.ToShortDateString();
-                bool guessyNavigation = true;
+                bool focusedIsUnreliable = true;
 
                 AddProperty("Date", false, parsedDate);
                 AddProperty("Start Date", false, startDate);
                 AddProperty("End Date", false, endDate);
                 AddProperty("Minimum Date", false, minDate);
                 AddProperty("Maximum Date", false, maxDate);
-                AddProperty("Focused Is Unreliable", true, guessyNavigation);
+                AddProperty("Focused Is Unreliable", true, focusedIsUnreliable);
             }
             return ret;
         }
@@ -145,7 +145,7 @@ namespace Capture.UIA
 
                     // -521 is the success code from the helpers. The executed command is rewritten
                     // to NoOp, so it is not performed again.
-                    if (ret == -521)
+                    if (ret == SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS)
                     {
                         CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, "NoOp", commandInfo.Name, "STRING");
                     }
@@ -191,36 +191,36 @@ namespace Capture.UIA
             {
                 if (PerformSetDateControlCommandImpl(this.ElementInfo.AutomationElement, dateToSet, true))
                 {
-                    ret = -521;
+                    ret = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
                 }
                 else
                 {
-                    ret = -302;
+                    ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATE_UNKNOWN;
                 }
             }
             catch (System.InvalidOperationException)
             {
-                ret = -302;
+                ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATE_UNKNOWN;
             }
             catch (System.ArgumentException)
             {
-                ret = -302;
+                ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATE_UNKNOWN;
             }
             catch (System.FormatException)
             {
-                ret = -302;
+                ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATE_UNKNOWN;
             }
             catch (System.IndexOutOfRangeException)
             {
-                ret = -302;
+                ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATE_UNKNOWN;
             }
             catch (System.NullReferenceException)
             {
-                ret = -302;
+                ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATE_UNKNOWN;
             }
             catch (System.Runtime.InteropServices.COMException)
             {
-                ret = -302;
+                ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATE_UNKNOWN;
             }            
 
             return ret;
@@ -323,16 +323,16 @@ namespace Capture.UIA
 
                     if (wasRangeSet)
                     {
-                        ret = -521;
+                        ret = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
                     }
                     else
                     {
-                        ret = -305;
+                        ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATERANGE_UNKNOWN;
                     }
                 }
                 else
                 {
-                    ret = -305;
+                    ret = DNET11.ErrorCodes.ERROR_CCMD_SETDATERANGE_UNKNOWN;
                 }
             }
             catch (System.InvalidOperationException)

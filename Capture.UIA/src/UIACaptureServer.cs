@@ -222,7 +222,7 @@ namespace Capture.UIA
                     // has no event to open.
                     serverThread.Start();
 
-                    // Added a thread that monitors for the main thread that
+                    // A thread that monitors for the main thread that
                     //    originally spun up this out of proc capture to exit. If that thread
                     //    exits without signaling this process then we would end up with a
                     //    spurious capture server process hanging around.
@@ -234,7 +234,7 @@ namespace Capture.UIA
                     monitorMainAppThread.Name = "MainAppExitMonitorThread";
                     monitorMainAppThread.Start();
 
-                    // Added a thread that listens for a signal to stop processing
+                    // A thread that listens for a signal to stop processing
                     //   message and bail out early. We need it due to the fact that we can't block
                     //   waiting on the OopCaptureIpc::ProcessOopCaptureServerMessage function call
                     //   when there are no new messages. This call will return control when the 
@@ -390,7 +390,7 @@ namespace Capture.UIA
 
                                 // Start the listener in a loop that will exit when the capture is stopped
                                 //   or an error occurs, whichever comes first.
-                                // Added the piece to monitor for main thread that was the
+                                // This piece monitors for main thread that was the
                                 //   original capture spinner-upper to exit. We want the currently
                                 //   processing busynes (an exception, e.g.) to exit gracefully so we
                                 //   get an opportunity to release those resources properly.

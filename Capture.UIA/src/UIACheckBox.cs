@@ -16,7 +16,7 @@ namespace Capture.UIA
         ///   to get details that are pertinent to both checkbox and tristate checkbox elements. This
         ///   class is what allows that.
         /// </summary>
-        /// <param name="elementInfo">This is information about the element the UIADNetCaptureModuleWrapper
+        /// <param name="elementInfo">This is information about the element the UIASnapshotGenerator
         ///   class gathered about this object through the class/namespace-model of the Microsoft .net
         ///   runtime.</param>
         public UIACheckBox(UIAElementInfo elementInfo)

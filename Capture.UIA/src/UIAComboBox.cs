@@ -167,7 +167,7 @@ namespace Capture.UIA
 						{
 							// Cancel the remaining commands for now since
 							// the Open causes a screen refresh.
-							returnCode = -521;
+							returnCode = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
 						}
 
 						if (returnCode != 0)
@@ -597,11 +597,11 @@ namespace Capture.UIA
 					}
 					catch (InvalidOperationException)
 					{
-						returnCode = -326;
+						returnCode = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 					}
 					catch (Exception)
 					{
-						returnCode = -326;
+						returnCode = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 					}
 				}
 
@@ -676,11 +676,11 @@ namespace Capture.UIA
 						}
 						catch (InvalidOperationException)
 						{
-							returnCode = -326;
+							returnCode = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 						}
 						catch (Exception)
 						{
-							returnCode = -326;
+							returnCode = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 						}
 						if (!succeeded)
 						{
@@ -695,11 +695,11 @@ namespace Capture.UIA
 								}
 								catch (InvalidOperationException)
 								{
-									returnCode = -326;
+									returnCode = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 								}
 								catch (Exception)
 								{
-									returnCode = -326;
+									returnCode = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 								}
 							}
 						}
@@ -708,11 +708,11 @@ namespace Capture.UIA
 			}
 			catch (COMException)
 			{
-				returnCode = -326;
+				returnCode = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 			}
 			catch (NullReferenceException)
 			{
-				returnCode = -326;
+				returnCode = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN;
 			}
 
 			if (finished)
@@ -720,7 +720,7 @@ namespace Capture.UIA
 				// A finished Select is rewritten to NoOp so the rerun after -521 does not select
 				// again.
 				CaptureConfiguration.UpdateControlCommand(captureConfigHandle, selectCommandInfo, "NoOp", selectCommandInfo.Name, "STRING");
-				returnCode = -521;
+				returnCode = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
 			}
 
 			return returnCode;

@@ -146,14 +146,13 @@ namespace Capture.UIA
         {
             get
             {
-                List<UIAElement> returnChildren = new List<UIAElement>(FindAllChildren(se => se.GetArchetype() == "GridCell"));
-                return returnChildren;
+                return new List<UIAElement>(FindAllChildren(se => se.GetArchetype() == "GridCell"));
             }
         }
 
         #endregion IGridRow
 
-        #region IRequestableGridRow
+        #region IGridRow
 
         public void CaptureGridHostedProperties(UIADataGrid dataGrid)
         {
@@ -170,7 +169,7 @@ namespace Capture.UIA
             this.AddProperty("Is Showing", true, isShowing);
         }
 
-        #endregion IRequestableGridRow
+        #endregion IGridRow
     }
 
     #endregion Helper Classes

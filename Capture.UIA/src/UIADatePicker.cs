@@ -12,7 +12,7 @@ namespace Capture.UIA
     internal class UIADatePicker : UIAElement
     {
         // Result code telling that a control command was carried out as a NoOp.
-        private const int ControlCommandNoOpCode = -521;
+        private const int ControlCommandNoOpCode = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
 
         public UIADatePicker(UIAElementInfo elementInfo)
             : base(elementInfo, @"DateTimePicker")
@@ -182,8 +182,7 @@ namespace Capture.UIA
                 Predicate<UIAElement> findFocusedChildItem = (UIAElement se) =>
                 {
                     CapturedProperty cp = se.GetProperty("Focused");
-                    bool focused = (cp != null) && ((bool)cp.PropertyValue);
-                    return focused;
+                    return (cp != null) && ((bool)cp.PropertyValue);
                 };
 
                 int indexOfFocusedSpinner = spinnerButtons.FindIndex(findFocusedChildItem);
@@ -226,7 +225,7 @@ namespace Capture.UIA
                 else
                 {
                     // Focus the first focusable edit child instead.
-                    IUIAutomation automation = (IUIAutomation)new CUIAutomation();
+                    IUIAutomation automation = new CUIAutomation();
                     IUIAutomationCondition editCondition = automation.CreatePropertyCondition((int)PropertyIds.ControlType, (int)ControlType.Edit);
                     IUIAutomationCondition isKeyboardFocusableCondition = automation.CreatePropertyCondition((int)PropertyIds.IsKeyboardFocusable, true);
                     IUIAutomationCondition editsOfInterest = automation.CreateAndCondition(editCondition, isKeyboardFocusableCondition);
@@ -252,7 +251,7 @@ namespace Capture.UIA
                     // Date picker is now expanded.
                     //
                     // Set the actual date through the Calendar control below the date picker.
-                    IUIAutomation automation = (IUIAutomation)new CUIAutomation();
+                    IUIAutomation automation = new CUIAutomation();
                     IUIAutomationCondition datePickerPaneCondition = automation.CreatePropertyCondition((int)PropertyIds.ControlType, (int)ControlType.Calendar);
                     IUIAutomationElement datePickerPane = ElementInfo.AutomationElement.FindFirst(TreeScope.TreeScope_Descendants, datePickerPaneCondition);
                     // A null calendar pane is passed on as is; whatever that call does with it
@@ -293,7 +292,7 @@ namespace Capture.UIA
                     // Zero means writable.
                     if (valuePattern.CurrentIsReadOnly == 0)
                     {
-                        IUIAutomation automation = (IUIAutomation)new CUIAutomation();
+                        IUIAutomation automation = new CUIAutomation();
                         IUIAutomationCondition editCondition = automation.CreatePropertyCondition((int)PropertyIds.ControlType, (int)ControlType.Edit);
                         IUIAutomationCondition isKeyboardFocusableCondition = automation.CreatePropertyCondition((int)PropertyIds.IsKeyboardFocusable, true);
                         IUIAutomationCondition editsOfInterest = automation.CreateAndCondition(editCondition, isKeyboardFocusableCondition);

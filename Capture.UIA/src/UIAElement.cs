@@ -28,12 +28,12 @@ namespace Capture.UIA
         /// <summary>
         /// Result of a capture method that finished without a final result: processing goes on.
         /// </summary>
-        protected const int INVALID_RESULTS = 0;
+        protected const int SUCCESS = 0;
 
         /// <summary>
         /// Result of a control command that changed the control and was rewritten to NoOp.
         /// </summary>
-        protected const int VALID_RESULTS = DNET11.ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
+        protected const int SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS = DNET11.ErrorCodes.ERROR_COREMODULE_RESTART_FULLSNAPSHOT;
 
         /// <summary>
         /// The encapsulated ElementInfo member
@@ -167,12 +167,11 @@ namespace Capture.UIA
                     !(Double.IsNaN(UIABoundingRectangle.Width)) &&
                     !(Double.IsNaN(UIABoundingRectangle.Height)))
                 {
-                    // Coordinates are truncated to int.
                     ScreenRelativeRectangle = new System.Drawing.Rectangle(
-                        (int)UIABoundingRectangle.X,
-                        (int)UIABoundingRectangle.Y,
-                        (int)UIABoundingRectangle.Width,
-                        (int)UIABoundingRectangle.Height);
+                        UIABoundingRectangle.X,
+                        UIABoundingRectangle.Y,
+                        UIABoundingRectangle.Width,
+                        UIABoundingRectangle.Height);
                 }
             }
             catch (InvalidCastException)
@@ -337,8 +336,7 @@ namespace Capture.UIA
         public override string GetSubType()
         {
             // For example, archetype "ListBox" gives "UIA ListBox".
-            string retval = "UIA " + GetArchetype();
-            return retval;
+            return "UIA " + GetArchetype();
         }
 
         #region CaptureElement Overrides
@@ -359,9 +357,9 @@ namespace Capture.UIA
                 // Relative Client Rectangle".
                 Rectangle cr = ScreenRelativeRectangle;
 
-                bool isControlForDebuggingFlags = false;
+                bool hscrollVisible = false;
                 this.AddBaseProperties(this.IsEnabled, this.IsVisible, this.IsFocused, false, this.ScreenRelativeRectangle, 
-                    cr, false, isControlForDebuggingFlags);
+                    cr, false, hscrollVisible);
 
                 this.AddProperty("UIA Class Name", false, this.UIAClassName);
                 this.AddProperty("UIA Name", false, this.UIAName);
@@ -387,8 +385,8 @@ namespace Capture.UIA
             // Return codes: 0 means continue, -335 means a scroll-into-view command could not be
             // performed, and -521 means a command changed the UI so the capture has to be
             // refreshed. The loop stops at the first non-zero code.
-            int commandza = base.PerformControlCommands(captureConfigHandle);
-            if (commandza == 0)
+            int errorCode = base.PerformControlCommands(captureConfigHandle);
+            if (errorCode == 0)
             {
                 // Add supported control commands
                 if (this.IsFocusControlCommandSupported())
@@ -451,8 +449,8 @@ namespace Capture.UIA
                                 else
                                 {
                                     // A missing live pattern or a failed ScrollIntoView ends
-                                    // command processing with -335.
-                                    commandza = -335;
+                                    // command processing with ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN.
+                                    errorCode = DNET11.ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN;
                                 }
                             }
                             catch (System.InvalidOperationException)
@@ -461,20 +459,20 @@ namespace Capture.UIA
                                 // the desktop, or if it is not a keyboard focusable element, or if the 
                                 // underlying UI is any type of exclusive window, such as a top-level menu, 
                                 // and try to set focus on a non-child element.
-                                commandza = -335;
+                                errorCode = DNET11.ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN;
                             }
                             catch (System.Runtime.InteropServices.COMException)
                             {
-                                commandza = -335;
+                                errorCode = DNET11.ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN;
                             }
                         }
                         else
                         {
-                            commandza = -335;
+                            errorCode = DNET11.ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN;
                         }
                     }
 
-                    if (commandza == 0)
+                    if (errorCode == 0)
                     {
                         if (completed)
                         {
@@ -484,25 +482,25 @@ namespace Capture.UIA
                         }
                     }
 
-                    if (commandza == 0)
+                    if (errorCode == 0)
                     {
                         if (needsUpdate)
                         {
                             // After a successful Focus or ScrollIntoView, -521 is returned to
                             // request a fresh capture; because of the break below, at most one
                             // state-changing command runs per pass.
-                            commandza = -521;
+                            errorCode = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
                         }
                     }
 
-                    if (commandza != 0)
+                    if (errorCode != 0)
                     {
                         break;
                     }
                 }
             }
 
-            return commandza;
+            return errorCode;
         }
 
         
@@ -562,16 +560,14 @@ namespace Capture.UIA
                         // control id. That way the item appears once, under the list.
                         foreach (CaptureElement element in postProcessingChildrenWithInvalidArchetypes)
                         {
-                            var helper = default(Predicate<UIAElement>);
-
                             // compare by matching controld ids
                             string controlIdToMatch = element.ControlID;
-                            helper ??= new Predicate<UIAElement>(childElement => childElement.ControlID == controlIdToMatch);
+                            Predicate<UIAElement> hasSameControlId = childElement => childElement.ControlID == controlIdToMatch;
 
 
                             foreach (UIAElement matchingUIAElement in listForComboMatching)
                             {
-                                if (matchingUIAElement.FindFirstChild(helper) != null)
+                                if (matchingUIAElement.FindFirstChild(hasSameControlId) != null)
                                 {
                                     convertedArchetypeIds.Add(element);
                                     break;
@@ -603,27 +599,27 @@ namespace Capture.UIA
                     IUIAutomationTogglePattern togglePattern = GetTogglePattern(true);
                     if (togglePattern != null)
                     {
-                        UIAElement ledWindow = FindFirstChild(uiaElement =>
+                        UIAElement scrollViewer = FindFirstChild(uiaElement =>
                         {
                             return uiaElement.GetType() == typeof(UIAScrollViewer);
                         });
-                        if (ledWindow != null && ledWindow.childControls.Count == 2)
+                        if (scrollViewer != null && scrollViewer.childControls.Count == 2)
                         {
                             // When the toggle is On, child 0 is marked visible and child 1 hidden.
                             // Child 0 is then removed and re-added through AddChildControl, which
                             // places it by the overlap rule instead of at index 0.
                             if (togglePattern.CachedToggleState == ToggleState.ToggleState_On)
                             {
-                                (ledWindow.childControls[0] as UIAElement).AddProperty(new CapturedProperty("Visible", false, true));
-                                (ledWindow.childControls[1] as UIAElement).AddProperty(new CapturedProperty("Visible", false, false));
-                                UIAElement selectedElement = ledWindow.childControls[0] as UIAElement;
-                                ledWindow.RemoveChild(selectedElement);
-                                ledWindow.AddChildControl(selectedElement);
+                                (scrollViewer.childControls[0] as UIAElement).AddProperty(new CapturedProperty("Visible", false, true));
+                                (scrollViewer.childControls[1] as UIAElement).AddProperty(new CapturedProperty("Visible", false, false));
+                                UIAElement selectedElement = scrollViewer.childControls[0] as UIAElement;
+                                scrollViewer.RemoveChild(selectedElement);
+                                scrollViewer.AddChildControl(selectedElement);
                             }
                             else if (togglePattern.CachedToggleState == ToggleState.ToggleState_Off)
                             {
-                                (ledWindow.childControls[0] as UIAElement).AddProperty(new CapturedProperty("Visible", false, false));
-                                (ledWindow.childControls[1] as UIAElement).AddProperty(new CapturedProperty("Visible", false, true));
+                                (scrollViewer.childControls[0] as UIAElement).AddProperty(new CapturedProperty("Visible", false, false));
+                                (scrollViewer.childControls[1] as UIAElement).AddProperty(new CapturedProperty("Visible", false, true));
                             }
                         }
                     }
@@ -661,9 +657,7 @@ namespace Capture.UIA
         public int FilterPostCollect(IntPtr captureConfigHandle)
         {
             // Perform common capture filtering
-            int retval = DoPostCollectFiltering(captureConfigHandle);
-
-            return retval;    
+            return DoPostCollectFiltering(captureConfigHandle);
         }
 
         /// <summary>
@@ -1614,7 +1608,7 @@ namespace Capture.UIA
                                                               vertLocalScrollBarInfo.ScrollBarRectangle.Height > 0;
                     vertLocalScrollBarInfo.ScrollBarEnabled = controlIsEnabled;
                     vertLocalScrollBarInfo.ScrollPos = (int) verticalScrollPercent;
-                    vertLocalScrollBarInfo.ScrollTrackPos = (int) vertLocalScrollBarInfo.ScrollPos;
+                    vertLocalScrollBarInfo.ScrollTrackPos = vertLocalScrollBarInfo.ScrollPos;
                     vertLocalScrollBarInfo.MinScrollPos = 0;
                     vertLocalScrollBarInfo.MaxScrollPos = 100;
                     vertLocalScrollBarInfo.PageSize = (int) verticalViewSize;
@@ -1701,7 +1695,7 @@ namespace Capture.UIA
                     horzLocalScrollBarInfo.ScrollBarVisible = horzLocalScrollBarInfo.ScrollBarRectangle.Width > 0 && horzLocalScrollBarInfo.ScrollBarRectangle.Height > 0;
                     horzLocalScrollBarInfo.ScrollBarEnabled = controlIsEnabled; 
                     horzLocalScrollBarInfo.ScrollPos = (int)horizontalScrollPercent;
-                    horzLocalScrollBarInfo.ScrollTrackPos = (int) horzLocalScrollBarInfo.ScrollPos;
+                    horzLocalScrollBarInfo.ScrollTrackPos = horzLocalScrollBarInfo.ScrollPos;
                     horzLocalScrollBarInfo.MinScrollPos = 0;
                     horzLocalScrollBarInfo.MaxScrollPos = 100;
                     horzLocalScrollBarInfo.PageSize = (int)horizontalViewSize;

@@ -171,9 +171,7 @@ namespace Capture.UIA
             {
                 // A new empty list is returned on each call, so a group used as a row always
                 // reports zero cells.
-                List<UIAElement> returnCells = new List<UIAElement>();
-
-                return returnCells;
+                return new List<UIAElement>();
             }
         }
         /// <summary>

@@ -11,7 +11,7 @@ namespace Capture.UIA
     //   UIAElement since we could possibly be a side-effect of a capture module that
     //   wants to get properties and actions we're creating
     /// <summary>
-    /// This type represents the header items actually placed in a <see cref="UIAGrid"/>
+    /// This type represents the header items actually placed in a <see cref="UIADataGrid"/>
     ///   container type. This is one of a select number of pattern based types that can
     ///   process, capture, and analyze details based on the gathered UIA properties and
     ///   handle actions appropriately.

@@ -33,9 +33,9 @@ namespace Capture.UIA
         public override int CollectInformation(IntPtr captureConfigHandle)
         {
             int errorCode = base.CollectInformation(captureConfigHandle);
-            // INVALID_RESULTS from the base call means "not finished yet, keep going"; any other
+            // SUCCESS from the base call means "not finished yet, keep going"; any other
             // value is a final result and is passed back untouched.
-            if (INVALID_RESULTS == errorCode)
+            if (SUCCESS == errorCode)
             {
                 bool multipleSelections = false;
                 // Reads from the cached pattern; with no selection pattern, "Multiple Selections"
@@ -59,7 +59,7 @@ namespace Capture.UIA
         public override int PerformControlCommands(IntPtr captureConfigHandle)
         {
             int errorCode = base.PerformControlCommands(captureConfigHandle);
-            if (INVALID_RESULTS == errorCode)
+            if (SUCCESS == errorCode)
             {
                 AddSupportedControlCommand("Select");
                 AddSupportedControlCommand("Text");
@@ -67,7 +67,7 @@ namespace Capture.UIA
                 AddSupportedControlCommand("ScrollIntoView");
 
                 // Commands are handled in the order the configuration returns them; the loop stops
-                // at the first command that gives a result other than INVALID_RESULTS.
+                // at the first command that gives a result other than SUCCESS.
                 ArrayList supportedCommandInfo = DNET11.CaptureConfiguration.GetControlCommandInfo(this.controlID, captureConfigHandle);
                 foreach (DNET11.ControlCommandInfo commandInfo in supportedCommandInfo)
                 {
@@ -109,20 +109,20 @@ namespace Capture.UIA
                         {
                             // -334 is returned when no list item matches; -335 when the item has
                             // no scroll item pattern or the call throws.
-                            errorCode = PerformScrollIntoView(indexToScrollIntoView, textToScrollIntoView, -334, -335);
+                            errorCode = PerformScrollIntoView(indexToScrollIntoView, textToScrollIntoView, DNET11.ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_ARGS, DNET11.ErrorCodes.ERROR_CCMD_SCROLLINTOVIEW_UNKNOWN);
 
-                            // Success is reported as INVALID_RESULTS; the command is then marked
-                            // NoOp so it does not run a second time, and VALID_RESULTS ends the
+                            // Success is reported as SUCCESS; the command is then marked
+                            // NoOp so it does not run a second time, and SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS ends the
                             // loop.
-                            if (INVALID_RESULTS == errorCode)
+                            if (SUCCESS == errorCode)
                             {
                                 DNET11.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET11.SupportedControlCommandNames.NoOp, "ScrollIntoView", "Text");
-                                errorCode = VALID_RESULTS;
+                                errorCode = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
                             }
                         }
                     }
 
-                    if (INVALID_RESULTS != errorCode)
+                    if (SUCCESS != errorCode)
                     {
                         break;
                     }
@@ -135,7 +135,7 @@ namespace Capture.UIA
         protected override int DoPostCollectFiltering(IntPtr captureConfigHandle)
         {
             int errorCode = base.DoPostCollectFiltering(captureConfigHandle);
-            if (INVALID_RESULTS == errorCode)
+            if (SUCCESS == errorCode)
             {
                 // Item children nested inside "GenericControl" wrappers are lifted up first, so
                 // that the loop below sees them as direct children.
@@ -212,7 +212,7 @@ namespace Capture.UIA
 
         /// <summary>
         /// Clears the current selection, finds the requested items by text or index, then selects
-        /// them. Returns VALID_RESULTS, -325 when a requested item is missing, or -326 when there
+        /// them. Returns SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS, -325 when a requested item is missing, or -326 when there
         /// is no selection pattern or a UI Automation call fails. The sets passed in are emptied as
         /// items match.
         /// </summary>
@@ -355,28 +355,28 @@ namespace Capture.UIA
                         {
                             // Marked NoOp so the select is not carried out again.
                             DNET11.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET11.SupportedControlCommandNames.NoOp, "Select", "STRING");
-                            returnValue = VALID_RESULTS;
+                            returnValue = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
                         }
                     }
                     else
                     {
                         // could not find all the text items or index items to select!
-                        returnValue = -325;
+                        returnValue = DNET11.ErrorCodes.ERROR_CCMD_SELECT_ARGS;
                     }
                 }
                 else
                 {
-                    returnValue = -326; // cannot get selection item pattern
+                    returnValue = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN; // cannot get selection item pattern
                 }
 
             }
             catch (System.InvalidOperationException)
             {
-                returnValue = -326; // cannot get selection item pattern
+                returnValue = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN; // cannot get selection item pattern
             }
             catch (System.Runtime.InteropServices.COMException)
             {
-                returnValue = -326; // cannot get selection item pattern
+                returnValue = DNET11.ErrorCodes.ERROR_CCMD_SELECT_UNKNOWN; // cannot get selection item pattern
             }
 
             return returnValue;
@@ -392,7 +392,7 @@ namespace Capture.UIA
         private int PerformScrollIntoView(int? indexToScrollIntoView, string textToScrollIntoView, int? argsErrorCode, int? unknownErrorCode)
         {
             int returnValue = 0;
-            bool retry = false;
+            bool uiaCallFailed = false;
             try
             {
 
@@ -451,16 +451,16 @@ namespace Capture.UIA
             }
             catch (System.InvalidOperationException)
             {
-                retry = true;
+                uiaCallFailed = true;
             }
             catch (System.Runtime.InteropServices.COMException)
             {
-                retry = true;
+                uiaCallFailed = true;
             }
 
-            // The retry flag is only turned into the unknown error code; no second attempt is
+            // The uiaCallFailed flag is only turned into the unknown error code; no second attempt is
             // made.
-            if (retry && unknownErrorCode.HasValue)
+            if (uiaCallFailed && unknownErrorCode.HasValue)
             {
                 returnValue = unknownErrorCode.Value;
             }

@@ -53,7 +53,7 @@ namespace Capture.UIA
         public override int CollectInformation(System.IntPtr captureConfigHandle)
         {
             int errorCode = base.CollectInformation(captureConfigHandle);
-            if (INVALID_RESULTS == errorCode)
+            if (SUCCESS == errorCode)
             {
                 // When false, the values are stored but not reported as properties.
                 if (this.collectValueProperties)

@@ -17,9 +17,7 @@ namespace Capture.UIA
 		{
 			get
 			{
-				bool returnValue = (orientation == ScrollBarMixin.Orientation.Vertical);
-
-				return returnValue;
+				return (orientation == ScrollBarMixin.Orientation.Vertical);
 			}
 		}
 

@@ -321,10 +321,10 @@ namespace Capture.UIA
                     string uiaClasspPath = uiaClassPathBuilder.ToString();
                     string uiaClasspPathByAutomationId = uiaClassPathByAutomationIdBuilder.ToString();
 
-                    bool isReparentable = false;
+                    bool isRootUIAWindowHandle = false;
                     if (string.Compare(automationElementClassName, @"Windows.UI.Core.CoreWindow", true) == 0)
                     {
-                        isReparentable = true;
+                        isRootUIAWindowHandle = true;
                     }
 
                     // Elements without their own native window use the window of their parent.
@@ -343,7 +343,7 @@ namespace Capture.UIA
                                                      uiaClasspPathByAutomationId,
                                                      this.rootUIAElementControlId,
                                                      parentRootWindowUrl,
-                                                     isReparentable,
+                                                     isRootUIAWindowHandle,
                                                      this,
                                                      parentUIAElement);
                 }
@@ -398,7 +398,7 @@ namespace Capture.UIA
             {
                 try
                 {
-                    IUIAutomation automation = (IUIAutomation)new CUIAutomation();
+                    IUIAutomation automation = new CUIAutomation();
                     IUIAutomationElement element = automation.ElementFromHandle(windowHandle);
                     if (element != null)
                     {
@@ -431,16 +431,16 @@ namespace Capture.UIA
 
             // Starting in Windows 8, the ElementFromHandle returns error code UIA_E_ELEMENTNOTENABLED unless the calling
             // code is operating in an MTA thread. Perform this within a new MTA operating thread with a time out.
-            Thread staThread = new Thread(ts);
-            staThread.IsBackground = true;
-            staThread.Name = @"GetAutomationElementFromWindowHandleThread";
-            staThread.SetApartmentState(ApartmentState.MTA);
-            staThread.Start();
+            Thread mtaThread = new Thread(ts);
+            mtaThread.IsBackground = true;
+            mtaThread.Name = @"GetAutomationElementFromWindowHandleThread";
+            mtaThread.SetApartmentState(ApartmentState.MTA);
+            mtaThread.Start();
             // Waits at most five seconds for the UI Automation call before giving up.
-            if (!staThread.Join(5000))
+            if (!mtaThread.Join(5000))
             {
                 // Abort the thread, result is null, continue.
-                staThread.Abort();
+                mtaThread.Abort();
                 rootAutomationElement = null;
             }
 

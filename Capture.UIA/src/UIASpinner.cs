@@ -15,7 +15,7 @@ namespace Capture.UIA
         public override int PerformControlCommands(System.IntPtr captureConfigHandle)
         {
             int errorCode = base.PerformControlCommands(captureConfigHandle);
-            if (INVALID_RESULTS == errorCode)
+            if (SUCCESS == errorCode)
             {
                 AddSupportedControlCommand("SetValue");
 
@@ -29,7 +29,7 @@ namespace Capture.UIA
                             string stringText = commandInfo.Value.ToString();
                             // Parsing uses the current culture, so "1,5" and "1.5" can read
                             // differently from one machine to another. A value that cannot be
-                            // parsed gives -315.
+                            // parsed gives ResultCode.ERROR_MISSING_VALUE_COMMAND.
                             double value = -1;
                             try
                             {
@@ -37,18 +37,18 @@ namespace Capture.UIA
                             }
                             catch (System.ArgumentNullException)
                             {
-                                errorCode = -315;
+                                errorCode = ResultCode.ERROR_MISSING_VALUE_COMMAND;
                             }
                             catch (System.FormatException)
                             {
-                                errorCode = -315;
+                                errorCode = ResultCode.ERROR_MISSING_VALUE_COMMAND;
                             }
                             catch (System.OverflowException)
                             {
-                                errorCode = -315;
+                                errorCode = ResultCode.ERROR_MISSING_VALUE_COMMAND;
                             }
 
-                            if (INVALID_RESULTS == errorCode)
+                            if (SUCCESS == errorCode)
                             {
                                 // A live pattern, not the cache, so the value is set on the
                                 // control as it is now.
@@ -59,26 +59,26 @@ namespace Capture.UIA
                                     {
                                         rangeValuePattern.SetValue(value);
                                         DNET11.CaptureConfiguration.UpdateControlCommand(captureConfigHandle, commandInfo, DNET11.SupportedControlCommandNames.NoOp, "SetValue", "STRING");
-                                        errorCode = VALID_RESULTS;
+                                        errorCode = SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
                                         break;
                                     }
                                     catch (System.ArgumentOutOfRangeException)
                                     {
-                                        errorCode = -313;
+                                        errorCode = ResultCode.ERROR_SETVALUE_OUT_OF_RANGE;
                                     }
                                     catch (System.Exception)
                                     {
-                                        errorCode = -314;
+                                        errorCode = ResultCode.ERROR_SETVALUE_FAILED;
                                     }
                                 }
                                 else
                                 {
-                                    errorCode = -314;
+                                    errorCode = ResultCode.ERROR_SETVALUE_FAILED;
                                 }
                             }
                         }
 
-                        if (INVALID_RESULTS != errorCode)
+                        if (SUCCESS != errorCode)
                         {
                             break;
                         }
@@ -92,7 +92,7 @@ namespace Capture.UIA
         {
 
             int errorCode = base.DoPostCollectFiltering(captureConfigHandle);
-            if (INVALID_RESULTS == errorCode)
+            if (SUCCESS == errorCode)
             {
                 string text = "";
                 bool multiLine = false;

@@ -19,7 +19,7 @@ namespace Capture.UIA
         /// <summary>
         /// This is a container for capturing .net user controls of the TabControl/TabBar variety.
         /// </summary>
-        /// <param name="elementInfo">UIA information about the pending element as the UIADNetCaptureModuleWrapper
+        /// <param name="elementInfo">UIA information about the pending element as the UIASnapshotGenerator
         ///   class knows it at this time. This is used to identify the element uniquely throughout the
         ///   capture session.</param>
         public UIATab(UIAElementInfo elementInfo)

@@ -25,7 +25,7 @@ namespace Capture.UIA
         /// <summary>
         /// This class represents a toggle button element. 
         /// </summary>
-        /// <param name="elementInfo">This is information about the element the UIADNetCaptureModuleWrapper
+        /// <param name="elementInfo">This is information about the element the UIASnapshotGenerator
         ///   class gathered about this object through the class/namespace-model of the Microsoft .net
         ///   runtime.</param>
         public UIAToggleButton(UIAElementInfo elementInfo)
@@ -38,7 +38,7 @@ namespace Capture.UIA
         /// This ctor builds this class with a specialized treatAsCheckBox value so we can use it to build
         ///   subclasses and determine that the current type is really a checkbox.
         /// </summary>
-        /// <param name="elementInfo">This is information about the element the UIADNetCaptureModuleWrapper
+        /// <param name="elementInfo">This is information about the element the UIASnapshotGenerator
         ///   class gathered about this object through the class/namespace-model of the Microsoft .net
         ///   runtime.</param>
         /// <param name="archetype">This is the concrete archetype that represents this element in the user

@@ -30,7 +30,7 @@ namespace Capture.UIA
         ///   It is also responsible for capturing all of the tree's <see cref="UIATreeItem"/> elements,
         ///   too.
         /// </summary>
-        /// <param name="elementInfo">This is information about the element the UIADNetCaptureModuleWrapper
+        /// <param name="elementInfo">This is information about the element the UIASnapshotGenerator
         ///   class gathered about this object through the class/namespace-model of the Microsoft .net
         ///   runtime.</param>
         public UIATree(UIAElementInfo elementInfo)

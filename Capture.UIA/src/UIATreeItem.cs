@@ -37,7 +37,7 @@ namespace Capture.UIA
         ///   properties that make a tree element have the meaning for the named object template
         ///   it belongs to. Look at the UIATree class for compositional details next.
         /// </summary>
-        /// <param name="elementInfo">This is information about the element the UIADNetCaptureModuleWrapper
+        /// <param name="elementInfo">This is information about the element the UIASnapshotGenerator
         ///   class gathered about this object through the class/namespace-model of the Microsoft .net
         ///   runtime.</param>
         public UIATreeItem(UIAElementInfo elementInfo)

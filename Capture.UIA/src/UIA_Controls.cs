@@ -840,7 +840,7 @@ namespace Capture.UIA
                         {
                             // A null command value gives an empty string here, which the parse
                             // rejects as a missing value.
-                            string commandValueStr = Convert.ToString((object)command.Value);
+                            string commandValueStr = Convert.ToString(command.Value);
                             double commandValue = -1;
                             try
                             {
@@ -981,7 +981,7 @@ namespace Capture.UIA
                             {
                                 try
                                 {
-                                    string setValueCommandValue = ((object)command.Value).ToString();
+                                    string setValueCommandValue = command.Value.ToString();
                                     valuePattern.SetValue(setValueCommandValue);
                                     CaptureConfiguration.UpdateControlCommand(captureConfigHandle, command, "NoOp", command.Name, "STRING");
                                     returnValue = ResultCode.SUCCESS_DO_NOT_PROCESS_CONTROL_COMMANDS;
