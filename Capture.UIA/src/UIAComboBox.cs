@@ -154,7 +154,7 @@ namespace Capture.UIA
 						}
 						else if (sci.Name == "Index")
 						{
-							itemToSelect = sci.Value;
+							itemToSelect = Int32.TryParse(Convert.ToString(sci.Value), out int index) ? (object)index : sci.Value;
 						}
 						else if (sci.Name == "NoOp")
 						{

@@ -92,7 +92,7 @@ namespace Capture.WPF3 {
 							// ignored.
 							break;
 						} else if ((commandInfo.Name == "Text") || (commandInfo.Name == "Index")) {
-							commandValue = commandInfo.Value;
+							commandValue = commandInfo.Name == "Index" && Int32.TryParse(Convert.ToString(commandInfo.Value), out int index) ? (object)index : commandInfo.Value;
 						} else if (commandInfo.Name == "NoOp") {
 							commandValue = null;
 						}
