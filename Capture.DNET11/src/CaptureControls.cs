@@ -169,6 +169,10 @@ namespace Capture.DNET11
                     ref this.containsFocus,
                     ref hMenu);
 
+                // A context menu is visible when its shown window has a size; a menu bar or system
+                // menu when its bar rectangle has one.
+                Rectangle visibleRectangle = isContextMenu ? (this.windowHandleInfo.IsVisible ? this.windowHandleInfo.ScreenRelativeCoordinates : Rectangle.Empty) : menuBarRectangle;
+                bool visible = visibleRectangle.Width > 0 && visibleRectangle.Height > 0;
 
                 bool isEnabled = this.windowHandleInfo.Enabled;
 
@@ -248,9 +252,9 @@ namespace Capture.DNET11
                 }
 
                 base.AddProperty("Subtype", false, GetSubType());
-                // Only context menus are reported as visible and transient. Menu bars and system
-                // menus report false for both.
-                base.AddProperty("Visible", false, isContextMenu);
+                // Only context menus are reported as transient. Menu bars and system menus report
+                // false.
+                base.AddProperty("Visible", false, visible);
                 base.AddProperty("Enabled", false, isEnabled);
                 base.AddProperty("Transient", false, isContextMenu);
                 base.AddProperty("Focused", false, containsFocus);
