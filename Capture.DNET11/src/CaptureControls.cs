@@ -171,7 +171,11 @@ namespace Capture.DNET11
 
                 // A context menu is visible when its shown window has a size; a menu bar or system
                 // menu when its bar rectangle has one.
-                Rectangle visibleRectangle = isContextMenu ? (this.windowHandleInfo.IsVisible ? this.windowHandleInfo.ScreenRelativeCoordinates : Rectangle.Empty) : menuBarRectangle;
+                Rectangle visibleRectangle = menuBarRectangle;
+                if (isContextMenu)
+                {
+                    visibleRectangle = this.windowHandleInfo.IsVisible ? this.windowHandleInfo.ScreenRelativeCoordinates : Rectangle.Empty;
+                }
                 bool visible = visibleRectangle.Width > 0 && visibleRectangle.Height > 0;
 
                 bool isEnabled = this.windowHandleInfo.Enabled;
