@@ -515,11 +515,17 @@ namespace Capture.UIA
                                                 }
                                                 // The loop blocks here for the whole native call;
                                                 // once it returns, the loop goes back to wait for
-                                                // the next message.
+                                                // the next message, unless the call succeeded.
                                                 localProcessAMessageThread.Join();
-                                                // This skips the processMessages = false below, so
-                                                // the loop only ends through the SEH path, a
-                                                // deferred exception, or a non-message wait result.
+                                                // Success means the local process has stopped
+                                                // capturing, so the loop ends. Otherwise this skips
+                                                // the processMessages = false below, and the loop
+                                                // ends only through the SEH path, a deferred
+                                                // exception, or a non-message wait result.
+                                                if (processMessageReturnValue == 0)
+                                                {
+                                                    processMessages = false;
+                                                }
                                                 continue;
                                             }
                                             finally

@@ -26,8 +26,7 @@ namespace Capture.WinForms11
     public class CaptureTabControl : CaptureControl
     {
 		/// <summary>
-		/// Filled on every CollectInformation call and never cleared, so repeated calls add
-		/// duplicate tab items.
+		/// Cleared and filled again on every CollectInformation call.
 		/// </summary>
 		protected ArrayList tabItems  = new ArrayList();
 
@@ -60,6 +59,7 @@ namespace Capture.WinForms11
 				string searchPath		= "Tab List" ;
 
 				Rectangle itemAreaRectangle = Rectangle.Empty;
+				this.tabItems.Clear();
 
                 // We need to enumerate from tabcontrol specific info.
                 int tabCount				= tabControl.TabCount;
